@@ -1,0 +1,49 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Security.Cryptography;
+using System.IO;
+namespace Gartano.GeneracionPin.Datos.DataAccess
+{
+    public static class Security
+    {
+        public static string EncryptionString(string strToEncrypt)
+        {
+            byte[] bytIV = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
+            byte[] bytKey = { 1, 2, 3, 4, 5, 6, 7, 8 };
+
+            MemoryStream msMemoria = new MemoryStream();
+            TripleDESCryptoServiceProvider tdsCrypto = new TripleDESCryptoServiceProvider();
+            tdsCrypto.Key = bytIV;
+            tdsCrypto.IV = bytKey;
+
+            byte[] bytCadena = System.Text.Encoding.Unicode.GetBytes(strToEncrypt);
+            CryptoStream osEncriptado = new CryptoStream(msMemoria, tdsCrypto.CreateEncryptor(), CryptoStreamMode.Write);
+
+            osEncriptado.Write(bytCadena, 0, bytCadena.Length);
+            osEncriptado.FlushFinalBlock();
+
+            return Convert.ToBase64String(msMemoria.ToArray());
+        }
+
+        public static string UnencryptionString(string strToDecrypt)
+        {
+            byte[] bytIV = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
+            byte[] bytKey = { 1, 2, 3, 4, 5, 6, 7, 8 };
+
+            MemoryStream msMemoria = new MemoryStream();
+
+            TripleDESCryptoServiceProvider tdsCrypto = new TripleDESCryptoServiceProvider();
+            tdsCrypto.Key = bytIV;
+            tdsCrypto.IV = bytKey;
+
+            byte[] bytCadena = Convert.FromBase64String(strToDecrypt);
+            CryptoStream osEncriptado = new CryptoStream(msMemoria, tdsCrypto.CreateDecryptor(), CryptoStreamMode.Write);
+
+            osEncriptado.Write(bytCadena, 0, bytCadena.Length);
+            osEncriptado.FlushFinalBlock();
+
+            return Encoding.Unicode.GetString(msMemoria.ToArray());
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Gartano.GeneracionPin.Entidades.General
+{ 
+    public class GpinSeguridad
+    {
+        public Nullable<long> IdSistema { get; set; }
+        public string Codigo { get; set; }
+    }
+}
