@@ -68,7 +68,13 @@ namespace Gartano.GeneracionPin.Entidades.Enums
             /// <summary>
             /// Trazar toda la informaci&oacute;n del m&eacute;todo
             /// </summary>
-            Details = 3
+            Details = 3,
+            /// <summary>
+            /// Niveles que se comparan con LEVELLOG: errores, entrada/salida y detalle
+            /// </summary>
+            Error = 1,
+            LevelTrace = 2,
+            Method = 3
         }
         #endregion
 
@@ -100,7 +106,15 @@ namespace Gartano.GeneracionPin.Entidades.Enums
             /// Registro de trazabilidad interno
             /// </summary>
             [StringValue("TRACE")]
-            TRACE = 3
+            TRACE = 3,
+            /// <summary>
+            /// Registros de entrada, salida y error que escriben el servicio y EnviarNotificacion
+            /// </summary>
+            Request = 4,
+            Responde = 5,
+            request = 6,
+            response = 7,
+            error = 8
         }
         #endregion
     }

@@ -1069,6 +1069,16 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             }
         }
 
+        /// <summary>
+        /// Carga en el pin la cantidad maxima y el rango de generacion del sistema operacion, y valida
+        /// si el cliente ya llego a la cantidad maxima de pines en su rango vigente.
+        /// </summary>
+        private bool ValidarCantidadMaxima(GpinSistemaOperacion objSistemaOperacion, GpinClientePin objClientePin) {
+            _objClientSistemaOperacionNeg.ObtenerCantidadMaxima(objSistemaOperacion, objClientePin);
+            int intCantidadPin = _objClienteneg.ObtenerCantidadPinxCliente(objClientePin, objSistemaOperacion);
+            return objClientePin.ICantidadMaxima.HasValue && intCantidadPin >= objClientePin.ICantidadMaxima.Value;
+        }
+
         private void BloquearCliente(GpinSistemaOperacion objSistemaOperacion, GpinClientePin objClientePin) {
             
             _objClientesBloqueadosNeg.BloquearCliente(new GpinClientesBloqueados {

@@ -208,6 +208,28 @@ namespace Gartano.GeneracionPin.Negocio.General
             return strIdTipoGeneracion;
         }
 
+        public bool ValidarEnvioNotificacion(GpinSistemaOperacion objGpinSistemaOperacion)
+        {
+            GpinSistemaOperacion objSistemaOperacionActivo = ObtenerSistemaOperacionActivo(objGpinSistemaOperacion);
+            return objSistemaOperacionActivo != null && objSistemaOperacionActivo.INotificacion == 1;
+        }
+
+        public bool ValidarEnvioConsecutivo(GpinSistemaOperacion objGpinSistemaOperacion)
+        {
+            GpinSistemaOperacion objSistemaOperacionActivo = ObtenerSistemaOperacionActivo(objGpinSistemaOperacion);
+            return objSistemaOperacionActivo != null && objSistemaOperacionActivo.IRstaConsecutivo == 1;
+        }
+
+        private GpinSistemaOperacion ObtenerSistemaOperacionActivo(GpinSistemaOperacion objGpinSistemaOperacion)
+        {
+            List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
+
+            if (objListaGpinSistemaOperacion == null)
+                return null;
+
+            return objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault();
+        }
+
         public string ObtenerPlantillaSms(GpinSistemaOperacion objGpinSistemaOperacion)
         {
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
