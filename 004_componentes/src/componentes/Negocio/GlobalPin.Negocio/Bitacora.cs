@@ -39,7 +39,7 @@ namespace Gartano.GeneracionPin.Negocio.General
         //Crea el directorio en donde se grabará el histórico.
         private static void CrearRuta(string strLogFileNombre)
         {
-            int intPosDiagonal = strLogFileNombre.LastIndexOf("\\");
+            int intPosDiagonal = strLogFileNombre.LastIndexOf(Path.DirectorySeparatorChar);
             string strRuta = strLogFileNombre.Substring(0, intPosDiagonal);
 
             if (!Directory.Exists(strRuta))

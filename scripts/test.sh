@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Instala lo que falte, compila, arranca la pila como start.sh, corre las pruebas y la detiene.
+# Uso: bash scripts/test.sh
+set -euo pipefail
+DIR="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
+bash "$DIR/instalar.sh"
+source "$DIR/servicios.sh"
+
+trap detener_servicios EXIT
+iniciar_servicios
+GPIN_OUTBOX="$SALIDA_NOTIFICACIONES" dotnet test "$RAIZ/tests/Gartano.GeneracionPin.Tests" -nologo
