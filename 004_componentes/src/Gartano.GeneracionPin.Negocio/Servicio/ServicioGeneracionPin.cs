@@ -1844,7 +1844,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                 _objComponenteValidacionesResponseResult.AgregarMensajeValidacion("7065");
                 string strMensajeLog = ex.Message;
                 Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
-                Response.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
+                objRespuestaValidarQR.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
                 GpinLogError LogEntity = new GpinLogError();
                 LogEntity.Usuario = "UserValidarQR";
                 LogEntity.Metodo = System.Reflection.MethodBase.GetCurrentMethod().Name;
