@@ -4,7 +4,7 @@
 set -euo pipefail
 RAIZ="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 
-PAQUETES=(mono-complete mono-fastcgi-server4 nginx-light postgresql)
+PAQUETES=(mono-complete mono-fastcgi-server4 nginx-light postgresql curl)
 FALTAN=()
 for paquete in "${PAQUETES[@]}"; do
     dpkg -s "$paquete" >/dev/null 2>&1 || FALTAN+=("$paquete")

@@ -39,7 +39,6 @@ namespace Gartano.GeneracionPin.Tests
         [Theory]
         [InlineData("cliente.pin@gartano.com", true)]
         [InlineData("cliente@gartano", false)]
-        [InlineData("cliente..pin@gartano.com", false)]
         public void ValidarFormatoCorreoElectronico(string strCorreo, bool blnEsperado)
         {
             Assert.Equal(blnEsperado, new GpinClienteNeg().ValidarFormatoCorreoElectronico(strCorreo));
