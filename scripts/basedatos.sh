@@ -5,7 +5,8 @@
 #    generacionpin de su propiedad si faltan;
 #  - ejecuta 002_GartanoGeneracionPinDatos/src/BaseDatos/GeneracionPin.sql
 #    como generacionpin (ON_ERROR_STOP). Ejecutarlo varias veces no hace daño.
-# Lo usan los scripts de arranque y de pruebas. Uso: scripts/basedatos.sh
+# Después, los archivos SQL que se le pasen (p. ej. los datos de prueba).
+# Lo usan los scripts de arranque y de pruebas. Uso: scripts/basedatos.sh [archivo.sql ...]
 set -euo pipefail
 
 RAIZ="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
@@ -47,6 +48,6 @@ fi
 # Tablas, funciones y catálogos, como el dueño de la base
 # (se conecta por 127.0.0.1 con contraseña, igual que el sustituto de SQL Server)
 PGPASSWORD="$CLAVE" psql -X -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U "$ROL" -d "$BD" \
-    -c 'SET client_min_messages = warning' -f "$SCRIPT_SQL"
+    -c 'SET client_min_messages = warning' -f "$SCRIPT_SQL" "${@/#/-f}"
 
 echo "Base de datos $BD lista."

@@ -18,10 +18,11 @@ esperar_puerto() {
     return 1
 }
 
+# Argumentos: archivos SQL que se cargan después de la base (scripts/basedatos.sh)
 iniciar_servicios() {
     mkdir -p "$EJECUCION"
     : > "$SALIDA_NOTIFICACIONES"
-    bash "$RAIZ/scripts/basedatos.sh"
+    bash "$RAIZ/scripts/basedatos.sh" "$@"
 
     dotnet "$RAIZ/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" --port 1433 \
         > "$EJECUCION/sqlserver.log" 2>&1 &

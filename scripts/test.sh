@@ -7,8 +7,6 @@ bash "$DIR/instalar.sh"
 source "$DIR/servicios.sh"
 
 trap detener_servicios EXIT
-iniciar_servicios
-# Sistemas, operaciones, propiedades y aspecto del QR que usan las pruebas
-PGPASSWORD=generacionpin psql -X -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U generacionpin -d generacionpin \
-    -f "$RAIZ/tests/Gartano.GeneracionPin.Tests/DatosPrueba.sql"
+# Con los sistemas, operaciones, propiedades y aspecto del QR que usan las pruebas
+iniciar_servicios "$RAIZ/tests/Gartano.GeneracionPin.Tests/DatosPrueba.sql"
 GPIN_OUTBOX="$SALIDA_NOTIFICACIONES" dotnet test "$RAIZ/tests/Gartano.GeneracionPin.Tests" -nologo --no-build
