@@ -1057,7 +1057,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                 validarBloqueoVigente = validarBloqueoVigente.AddDays((double)(long)objSistemaOperacion.IRangoBloqueoValor);
             } else if (objSistemaOperacion.IRangoBloqueo == 5) {
 
-                validarBloqueoVigente = validarBloqueoVigente.AddMonths((int)objClientePin.IRangoGeneracionValor);
+                validarBloqueoVigente = validarBloqueoVigente.AddMonths((int)(long)objSistemaOperacion.IRangoBloqueoValor);
             } else if (objSistemaOperacion.IRangoBloqueo == 6) {
                 validarBloqueoVigente = validarBloqueoVigente.AddYears((int)(long)objSistemaOperacion.IRangoBloqueoValor);
             }
