@@ -47,6 +47,8 @@ static (bool, string) Registrar(string cuerpo, string salida)
     }
 
     var lineas = new List<string>();
+    string adjunto = (string)mensaje?["attach"]?[0]?["content"];
+    int tamanoAdjunto = adjunto == null ? 0 : Convert.FromBase64String(adjunto).Length;
     foreach (JsonNode canal in mensaje?["messageBox"]?.AsArray() ?? new JsonArray())
     {
         string nombreCanal = (string)canal?["messageChannel"];
@@ -56,7 +58,6 @@ static (bool, string) Registrar(string cuerpo, string salida)
             if (string.IsNullOrWhiteSpace(nombreCanal) || string.IsNullOrWhiteSpace(buzon))
                 return (false, "El mensaje no tiene canal o destino (messageChannel / customerBox)");
 
-            string adjunto = (string)mensaje["attach"]?[0]?["content"];
             lineas.Add(new JsonObject
             {
                 ["channel"] = nombreCanal,
@@ -66,7 +67,7 @@ static (bool, string) Registrar(string cuerpo, string salida)
                 ["messageContent"] = (string)mensaje["messageContent"],
                 ["variableMap"] = mensaje["variableMap"]?.DeepClone(),
                 ["attachment"] = adjunto,
-                ["attachmentSize"] = adjunto == null ? 0 : Convert.FromBase64String(adjunto).Length
+                ["attachmentSize"] = tamanoAdjunto
             }.ToJsonString());
         }
     }
