@@ -32,7 +32,7 @@ namespace Gartano.GeneracionPin.Entidades.Enums
             [StringValue("CONTROLTRACEABILITYID")]
             CONTROLTRACEABILITYID = 12,
             [StringValue("PROFILEID")]
-            PROFILEID = 21,
+            PROFILEID = 20,
             [StringValue("COMMUNICATIONORIGIN")]
             COMMUNICATIONORIGIN = 22,
             [StringValue("URLAPIQR")]
