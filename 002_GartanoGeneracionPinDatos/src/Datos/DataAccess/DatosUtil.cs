@@ -54,7 +54,8 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
         public static SqlCommand CrearComando(this SqlConnection cnnConexion, string strComandoTexto, CommandType cmtTipo)
         {
             SqlCommand scmComando = new SqlCommand{CommandText = strComandoTexto,
-                                                   CommandType = cmtTipo};
+                                                   CommandType = cmtTipo,
+                                                   Connection = cnnConexion};
             
             return scmComando;
         }

@@ -9,7 +9,7 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
     {
         public static string EncryptionString(string strToEncrypt)
         {
-            byte[] bytIV = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
+            byte[] bytIV = Convert.FromBase64String(System.Configuration.ConfigurationManager.AppSettings["LLAVECONFIGURACION"]);
             byte[] bytKey = { 1, 2, 3, 4, 5, 6, 7, 8 };
 
             MemoryStream msMemoria = new MemoryStream();
@@ -28,7 +28,7 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
 
         public static string UnencryptionString(string strToDecrypt)
         {
-            byte[] bytIV = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
+            byte[] bytIV = Convert.FromBase64String(System.Configuration.ConfigurationManager.AppSettings["LLAVECONFIGURACION"]);
             byte[] bytKey = { 1, 2, 3, 4, 5, 6, 7, 8 };
 
             MemoryStream msMemoria = new MemoryStream();
