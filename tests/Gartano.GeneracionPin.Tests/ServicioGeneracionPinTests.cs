@@ -153,6 +153,15 @@ namespace Gartano.GeneracionPin.Tests
             Assert.True(Validar(solicitud, "482913").EsValido);
         }
 
+        [Fact]
+        public void SolicitudVacia_RespondeElErrorDeCadaTrabajo()
+        {
+            Assert.Equal(new[] { "7019" }, Codigos(Servicio.GenerarPin(null)));
+            Assert.Equal(new[] { "7022" }, Codigos(Servicio.ValidarPin(null)));
+            Assert.Equal(new[] { "7019" }, Codigos(Servicio.MigrarPin(null)));
+            Assert.Equal(new[] { "7055" }, Codigos(Servicio.ConsultaAuditoria(null).ListExcepcionResult));
+        }
+
         [Theory]
         [InlineData("", OpImei, Imei, null, null, "7001")]
         [InlineData("C1", OpImei, 12345L, null, null, "7013")]

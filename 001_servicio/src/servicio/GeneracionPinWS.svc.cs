@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Diagnostics;
 using System.Configuration;
+using System.ServiceModel;
 
 using Gartano.GeneracionPin.Negocio.Servicio;
 using Gartano.GeneracionPin.Negocio.General;
@@ -12,6 +13,7 @@ using System.Web.Hosting;
 
 namespace Gartano.GeneracionPin.Servicio
 {
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
     public class GeneracionPinWS : IGeneracionPin
     {
         GpinTraceabilityNeg GpinTraceabilityNeg = new GpinTraceabilityNeg(ConfigurationManager.AppSettings["LEVELLOG"]);
@@ -37,13 +39,10 @@ namespace Gartano.GeneracionPin.Servicio
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
 
-                if (parametro == "CapaDatos" || mensajeBD == "ORA")
-                {
-                    gpinResponseResult = new GpinResponseResult();
-                    gpinResponseResult.EsValido = false;
-                    componenteValidacionesResponseResult.AgregarMensajeValidacion("7064");
-                    gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
-                }
+                gpinResponseResult = new GpinResponseResult();
+                gpinResponseResult.EsValido = false;
+                componenteValidacionesResponseResult.AgregarMensajeValidacion(parametro == "CapaDatos" || mensajeBD == "ORA" ? "7064" : "7066");
+                gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
 
                 return gpinResponseResult;
             }
@@ -70,13 +69,10 @@ namespace Gartano.GeneracionPin.Servicio
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
 
-                if (parametro == "CapaDatos" || mensajeBD == "ORA")
-                {
-                    gpinResponseResult = new GpinResponseResult();
-                    gpinResponseResult.EsValido = false;
-                    componenteValidacionesResponseResult.AgregarMensajeValidacion("7064");
-                    gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
-                }
+                gpinResponseResult = new GpinResponseResult();
+                gpinResponseResult.EsValido = false;
+                componenteValidacionesResponseResult.AgregarMensajeValidacion(parametro == "CapaDatos" || mensajeBD == "ORA" ? "7064" : "7019");
+                gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
                 return gpinResponseResult;
             }
         }
@@ -102,13 +98,10 @@ namespace Gartano.GeneracionPin.Servicio
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
 
-                if (parametro == "CapaDatos" || mensajeBD == "ORA")
-                {
-                    gpinResponseResult = new GpinResponseResult();
-                    gpinResponseResult.EsValido = false;
-                    componenteValidacionesResponseResult.AgregarMensajeValidacion("7064");
-                    gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
-                }
+                gpinResponseResult = new GpinResponseResult();
+                gpinResponseResult.EsValido = false;
+                componenteValidacionesResponseResult.AgregarMensajeValidacion(parametro == "CapaDatos" || mensajeBD == "ORA" ? "7064" : "7022");
+                gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
 
                 return gpinResponseResult;
             }
@@ -135,13 +128,10 @@ namespace Gartano.GeneracionPin.Servicio
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
 
-                if (parametro == "CapaDatos" || mensajeBD == "ORA")
-                {
-                    gpinReponseValidarQR = new GpinReponseValidarQR();
-                    gpinReponseValidarQR.EsValido = false;
-                    componenteValidacionesResponseResult.AgregarMensajeValidacion("7064");
-                    gpinReponseValidarQR.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
-                }
+                gpinReponseValidarQR = new GpinReponseValidarQR();
+                gpinReponseValidarQR.EsValido = false;
+                componenteValidacionesResponseResult.AgregarMensajeValidacion(parametro == "CapaDatos" || mensajeBD == "ORA" ? "7064" : "7065");
+                gpinReponseValidarQR.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
 
                 return gpinReponseValidarQR;
             }
@@ -177,14 +167,11 @@ namespace Gartano.GeneracionPin.Servicio
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
 
-                if (parametro == "CapaDatos" || mensajeBD == "ORA")
-                {
-                    responseAuditoriaPin = new ResponseAuditoriaPin();
-                    responseAuditoriaPin.EsValido = false;
-                    responseAuditoriaPin.MensajeResult = "NoesValido";
-                    componenteValidacionesResponseResult.AgregarMensajeValidacion("7064");
-                    responseAuditoriaPin.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
-                }
+                responseAuditoriaPin = new ResponseAuditoriaPin();
+                responseAuditoriaPin.EsValido = false;
+                responseAuditoriaPin.MensajeResult = "NoesValido";
+                componenteValidacionesResponseResult.AgregarMensajeValidacion(parametro == "CapaDatos" || mensajeBD == "ORA" ? "7064" : "7055");
+                responseAuditoriaPin.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
 
                 return responseAuditoriaPin;
             }
@@ -211,13 +198,10 @@ namespace Gartano.GeneracionPin.Servicio
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
 
-                if (parametro == "CapaDatos" || mensajeBD == "ORA")
-                {
-                    gpinResponseResult = new GpinResponseResult();
-                    gpinResponseResult.EsValido = false;
-                    componenteValidacionesResponseResult.AgregarMensajeValidacion("7064");
-                    gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
-                }
+                gpinResponseResult = new GpinResponseResult();
+                gpinResponseResult.EsValido = false;
+                componenteValidacionesResponseResult.AgregarMensajeValidacion(parametro == "CapaDatos" || mensajeBD == "ORA" ? "7064" : "7019");
+                gpinResponseResult.ListExcepcionResult = componenteValidacionesResponseResult.ListExcepcionResult;
 
                 return gpinResponseResult;
             }
