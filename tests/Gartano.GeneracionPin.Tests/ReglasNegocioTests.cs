@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Threading.Tasks;
 using Gartano.GeneracionPin.Entidades.General;
 using Gartano.GeneracionPin.Negocio.General;
 using Xunit;
@@ -49,7 +50,7 @@ namespace Gartano.GeneracionPin.Tests
         {
             var configuracion = new GpinConfiguracionQR
             {
-                VColorFondo = "Black", VColorLetra = "White", VAncho = "4",
+                VColorFondo = "White", VColorLetra = "Black", VAncho = "4",
                 VMargenIzq = "8", VMargenDer = "8", VMargenSup = "8", VMargenInf = "8", VNivelComplejidad = "4"
             };
             var negocio = new GpinClienteQRNeg();
@@ -59,6 +60,16 @@ namespace Gartano.GeneracionPin.Tests
 
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, new[] { bytPng[0], bytPng[1], bytPng[2], bytPng[3] });
             Assert.Equal("eyJJZFNpc3RlbWEiOjF9", LectorQR.Leer(bytPng));
+        }
+
+        [Fact]
+        public void Bitacora_UnErrorAlEscribirNoDejaTomadaLaBitacora()
+        {
+            string strArchivo = Path.GetTempFileName();
+            Assert.ThrowsAny<IOException>(() => Bitacora.Escribir(Path.Combine(strArchivo, "LogGenerarPin.log"), "no se escribe"));
+
+            var escritura = Task.Run(() => Bitacora.Escribir(strArchivo, "se escribe"));
+            Assert.True(escritura.Wait(5000));
         }
     }
 

@@ -92,11 +92,13 @@ namespace Gartano.GeneracionPin.Tests
         public void GenerarPin_Notificado_EnviaElPinAlDestino(long lngMedio, string strCanal)
         {
             var solicitud = Solicitud(OpNotificado, lngMedio);
+            solicitud.ClienteId += " \"CORP\\A\"";
             Assert.True(Servicio.GenerarPin(solicitud).EsValido);
 
             var mensaje = MensajeEnviado(solicitud.vchDatoMedioEnvio);
             string strPin = (string)mensaje["variableMap"]["$PIN"];
             Assert.Equal(strCanal, (string)mensaje["channel"]);
+            Assert.Equal(solicitud.ClienteId, (string)mensaje["customerId"]);
             Assert.Matches("^[A-Z0-9]{8}$", strPin);
             Assert.True(Validar(solicitud, strPin).EsValido);
         }
@@ -137,7 +139,8 @@ namespace Gartano.GeneracionPin.Tests
             var auditoria = Servicio.ConsultaAuditoria(new RequestAuditoriaPin { ClienteId = solicitud.ClienteId, Metodo = "GenerarPin", FechaInicial = DateTime.Today });
 
             Assert.True(auditoria.EsValido);
-            Assert.Contains(auditoria.ListTraceabilityResult, x => x.typeProcess == "Request" && x.dataObject.Contains(solicitud.ClienteId));
+            Assert.Contains(auditoria.ListTraceabilityResult, x => x.typeProcess == "Request" && x.dataObject.Contains(solicitud.ClienteId)
+                && x.IdProcessTrace != null && x.IdParentProcessTrace == null);
         }
 
         [Fact]

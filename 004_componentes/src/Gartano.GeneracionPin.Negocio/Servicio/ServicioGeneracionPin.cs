@@ -310,7 +310,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
         public string EncriptarDatos(string strPinGenerado)
         {
-            byte[] key = Encoding.ASCII.GetBytes("<ENCRYPTION_KEY>");
+            byte[] key = Encoding.ASCII.GetBytes(System.Configuration.ConfigurationManager.AppSettings["LLAVEENCRIPTACIONPIN"]);
             byte[] IV = Encoding.ASCII.GetBytes("@1B2c3D4e5F6g7H8");
             byte[] toEncryptArray = Encoding.ASCII.GetBytes(strPinGenerado);
 
@@ -354,7 +354,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
         public string DesencriptarDatos(string strPinGenerado)
         {
-            byte[] key = Encoding.ASCII.GetBytes("<ENCRYPTION_KEY>");
+            byte[] key = Encoding.ASCII.GetBytes(System.Configuration.ConfigurationManager.AppSettings["LLAVEENCRIPTACIONPIN"]);
             byte[] IV = Encoding.ASCII.GetBytes("@1B2c3D4e5F6g7H8");
             byte[] byteDatos = Convert.FromBase64String(strPinGenerado);
 
@@ -579,11 +579,11 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                         + "\",\t\t\"ipApplication\": \"" + joRequestNotification.Value<string>("CONTROLIPAPPLICATION")
                         + "\",\t\t\"traceabilityId\": \"" + joRequestNotification.Value<string>("CONTROLTRACEABILITYID")
                         + "\"\t},\t\"message\": \"{   \\\"pushType\\\": \\\"SINGLE\\\",  \\\"typeCostumer\\\": \\\"MULTIPLAY\\\",  \\\"messageBox\\\": [     {       \\\"messageChannel\\\": \\\"" + strMedioEnvio.ToString()
-                        + "\\\",     \\\"messageBox\\\": [         {           \\\"customerId\\\": \\\"" + objClientePin.ClienteId
-                        + "\\\",          \\\"customerBox\\\": \\\"" + objClientePin.vchDatoMedioEnvio
-                        + "\\\"         }       ]     }   ],   \\\"profileId\\\": [     \\\"" + profileIdPin
+                        + "\\\",     \\\"messageBox\\\": [         {           \\\"customerId\\\": \\\"" + EscaparValorMensaje(objClientePin.ClienteId)
+                        + "\\\",          \\\"customerBox\\\": \\\"" + EscaparValorMensaje(objClientePin.vchDatoMedioEnvio)
+                        + "\\\"         }       ]     }   ],   \\\"profileId\\\": [     \\\"" + EscaparValorMensaje(profileIdPin)
                         + "\\\"    ],   \\\"communicationType\\\": [     \\\"" + strCommunication
-                        + "\\\"   ],   \\\"communicationOrigin\\\": \\\"" + communicationOriginPin
+                        + "\\\"   ],   \\\"communicationOrigin\\\": \\\"" + EscaparValorMensaje(communicationOriginPin)
                         + "\\\",   \\\"deliveryReceipts\\\": \\\"NO\\\",   \\\"contentType\\\": \\\"CONTENTID\\\",   \\\"messageContent\\\": \\\""
                         + (intTipoGeneracion == 2 & objClientePin.MedioEnvioId == 2 ? "PinQR\\\",   \\\"attach\\\":[{\\\"name\\\":\\\""
                             + "image001.png"
@@ -651,11 +651,21 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     string strPropiedadValue = objClientePin.ListadoPropiedades.FirstOrDefault(x => x.Nombre == objPropiedad.VCHNOMBRE) == null
                         ? " " : objClientePin.ListadoPropiedades.FirstOrDefault(x => x.Nombre == objPropiedad.VCHNOMBRE).Valor;
 
-                    strConcatenado = strConcatenado + ",\\\"" + objPropiedad.VCHNOMBRE + "\\\": \\\"" + strPropiedadValue + "\\\"";
+                    strConcatenado = strConcatenado + ",\\\"" + objPropiedad.VCHNOMBRE + "\\\": \\\"" + EscaparValorMensaje(strPropiedadValue) + "\\\"";
                 }
             }
 
             return strConcatenado;
+        }
+
+        /// <summary>
+        /// Escapa un valor para el mensaje de la notificación: un JSON que viaja como cadena dentro de otro JSON.
+        /// </summary>
+        private static string EscaparValorMensaje(string strValor)
+        {
+            string strMensaje = JsonConvert.ToString(strValor ?? string.Empty);
+            string strCuerpo = JsonConvert.ToString(strMensaje.Substring(1, strMensaje.Length - 2));
+            return strCuerpo.Substring(1, strCuerpo.Length - 2);
         }
         public bool ValidarDatosEntradaGenerarPin(GpinClientePin objClientePin)
         {

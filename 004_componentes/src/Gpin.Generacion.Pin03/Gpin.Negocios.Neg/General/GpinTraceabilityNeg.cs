@@ -64,7 +64,7 @@ namespace Gartano.GeneracionPin.Negocio.General
         {
             try
             {
-                InsertTraceabilityNg(strGuidTrace, null, intLevel, strMethod, strTypeProcess, StrCode, objDataObject);
+                InsertTraceabilityNg(null, strGuidTrace, intLevel, strMethod, strTypeProcess, StrCode, objDataObject);
             }
             catch
             {

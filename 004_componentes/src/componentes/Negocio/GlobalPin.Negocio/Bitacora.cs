@@ -56,17 +56,22 @@ namespace Gartano.GeneracionPin.Negocio.General
             if (_blnEscribirLog && !strLogFileNombre.Equals(string.Empty))
             {
                 _mtxMutex.WaitOne();
-                CrearRuta(strLogFileNombre);
+                try
+                {
+                    CrearRuta(strLogFileNombre);
 
-                string strValor = GenerarBitacora(strMensaje);
+                    string strValor = GenerarBitacora(strMensaje);
 
-                _intConteoBytesEscritos += strValor.Length;
-                StreamWriter sw = File.AppendText(strLogFileNombre);
-                sw.WriteLine(strValor);
-                sw.Flush();
-                sw.Close();
-
-                _mtxMutex.ReleaseMutex();
+                    _intConteoBytesEscritos += strValor.Length;
+                    StreamWriter sw = File.AppendText(strLogFileNombre);
+                    sw.WriteLine(strValor);
+                    sw.Flush();
+                    sw.Close();
+                }
+                finally
+                {
+                    _mtxMutex.ReleaseMutex();
+                }
             }
         }
 

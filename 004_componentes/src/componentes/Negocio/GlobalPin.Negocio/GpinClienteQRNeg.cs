@@ -74,13 +74,13 @@ namespace Gartano.GeneracionPin.Negocio.General
             if (objGpinConfiguracionQR.VColorFondo != null)
             {
                 var colorParse = objGpinConfiguracionQR.VColorFondo;
-                objSettings.ForeColor = Color.FromName(colorParse);
+                objSettings.BackColor = Color.FromName(colorParse);
             }
 
             if (objGpinConfiguracionQR.VColorLetra != null)
             {
                 var colorParse = objGpinConfiguracionQR.VColorLetra;
-                objSettings.BackColor = Color.FromName(colorParse);
+                objSettings.ForeColor = Color.FromName(colorParse);
             }
 
             if (objGpinConfiguracionQR.VAncho != null && objGpinConfiguracionQR.VAncho.Length > 0 && Int16.TryParse(objGpinConfiguracionQR.VAncho, out intVAncho))
