@@ -3,14 +3,14 @@
 #  - arranca el clúster 15/main si está detenido (como root);
 #  - crea el rol generacionpin (LOGIN, contraseña generacionpin) y la base
 #    generacionpin de su propiedad si faltan;
-#  - ejecuta 002_GartanoGeneracionPinDatos/src/BaseDatos/GeneracionPin.sql
+#  - ejecuta src/Gartano.GeneracionPin.Datos/BaseDatos/GeneracionPin.sql
 #    como generacionpin (ON_ERROR_STOP). Ejecutarlo varias veces no hace daño.
 # Después, los archivos SQL que se le pasen (p. ej. los datos de prueba).
 # Lo usan los scripts de arranque y de pruebas. Uso: scripts/basedatos.sh [archivo.sql ...]
 set -euo pipefail
 
 RAIZ="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
-SCRIPT_SQL="$RAIZ/002_GartanoGeneracionPinDatos/src/BaseDatos/GeneracionPin.sql"
+SCRIPT_SQL="$RAIZ/src/Gartano.GeneracionPin.Datos/BaseDatos/GeneracionPin.sql"
 BD=generacionpin
 ROL=generacionpin
 CLAVE=generacionpin

@@ -3,7 +3,7 @@
 # PostgreSQL con la base cargada, el sustituto de SQL Server (1433), el de notificaciones (8081),
 # fastcgi-mono-server4 con la raíz del sitio (9000) y nginx delante (8080).
 RAIZ="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
-SITIO="$RAIZ/001_servicio/src/servicio"
+SITIO="$RAIZ/src/Gartano.GeneracionPin.Servicio"
 EJECUCION="${GPIN_EJECUCION:-/tmp/generacionpin}"
 SALIDA_NOTIFICACIONES="$EJECUCION/outbox.jsonl"
 URL_SERVICIO="http://127.0.0.1:8080/GeneracionPinWS.svc"

@@ -231,7 +231,7 @@ namespace Gartano.GeneracionPin.Tests
         [Fact]
         public void QR_CargaQueNoSeDescifra()
         {
-            string strBitacora = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_servicio/src/servicio/LogGenerarPin.log");
+            string strBitacora = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/Gartano.GeneracionPin.Servicio/LogGenerarPin.log");
             long lngTamano = File.Exists(strBitacora) ? new FileInfo(strBitacora).Length : 0;
 
             Assert.Equal(new[] { "7066" }, Codigos(Servicio.ConsultarQR(new GpinClienteConsultarQr { GpinClientePin = "no-es-la-llave" })));
