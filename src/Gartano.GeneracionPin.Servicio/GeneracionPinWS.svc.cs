@@ -25,16 +25,15 @@ namespace Gartano.GeneracionPin.Servicio
             var transactionId = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(ConsultaQR));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(ConsultaQR));
                 gpinResponseResult = new ServicioGeneracionPin().ConsultarQR(ConsultaQR);
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinResponseResult));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinResponseResult));
 
                 return gpinResponseResult;
             }
             catch (Exception exc)
             {
-                var logMessage = exc.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", logMessage);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", exc.Message);
 
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
@@ -55,16 +54,15 @@ namespace Gartano.GeneracionPin.Servicio
             var transactionId = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(clientePin));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(clientePin));
                 gpinResponseResult = new ServicioGeneracionPin().GenerarPin(clientePin, transactionId);
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinResponseResult));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinResponseResult));
 
                 return gpinResponseResult;
             }
             catch (Exception exc)
             {
-                var logMessage = exc.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", logMessage);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", exc.Message);
                 
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
@@ -84,16 +82,15 @@ namespace Gartano.GeneracionPin.Servicio
             var transactionId = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(clienteValidarPin));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(clienteValidarPin));
                 gpinResponseResult = new ServicioGeneracionPin().ValidarPin(clienteValidarPin);
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinResponseResult));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinResponseResult));
 
                 return gpinResponseResult;
             }
             catch (Exception exc)
             {
-                var logMessage = exc.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", logMessage);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", exc.Message);
                 
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
@@ -114,16 +111,15 @@ namespace Gartano.GeneracionPin.Servicio
             var transactionId = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(clienteValidarQr));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(),  "000", JsonConvert.SerializeObject(clienteValidarQr));
                 gpinReponseValidarQR = new ServicioGeneracionPin().ValidarQR(clienteValidarQr);
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinReponseValidarQR));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(),  "000", JsonConvert.SerializeObject(gpinReponseValidarQR));
 
                 return gpinReponseValidarQR;
             }
             catch (Exception exc)
             {
-                var logMessage = exc.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", logMessage);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", exc.Message);
 
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
@@ -147,7 +143,7 @@ namespace Gartano.GeneracionPin.Servicio
             var transactionId = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(), "000", JsonConvert.SerializeObject(requestAuditoriaPin));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(), "000", JsonConvert.SerializeObject(requestAuditoriaPin));
 
                 responseAuditoriaPin = new ServicioGeneracionPin().ConsultaAuditoria(requestAuditoriaPin);
 
@@ -155,14 +151,13 @@ namespace Gartano.GeneracionPin.Servicio
                 gpinResponseResult.MensajeResult = responseAuditoriaPin.MensajeResult;
                 gpinResponseResult.ListExcepcionResult = responseAuditoriaPin.ListExcepcionResult;
 
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(), "000", JsonConvert.SerializeObject(gpinResponseResult));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(), "000", JsonConvert.SerializeObject(gpinResponseResult));
 
                 return responseAuditoriaPin;
             }
             catch (Exception exc)
             {
-                var logMessage = exc.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", logMessage);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", exc.Message);
 
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];
@@ -184,16 +179,15 @@ namespace Gartano.GeneracionPin.Servicio
             var transactionId = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(), "000", JsonConvert.SerializeObject(clientePin));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Request.ToString(), "000", JsonConvert.SerializeObject(clientePin));
                 gpinResponseResult = new ServicioGeneracionPin().MigrarPin(clientePin, transactionId);
-                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.LevelTrace), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(), "000", JsonConvert.SerializeObject(gpinResponseResult));
+                GpinTraceabilityNeg.InsertTraceabilityNg(transactionId, Convert.ToInt32(GeneracionPinEnums.eLevelTraceability.InOut), "CapaServicio::" + method.Name, GeneracionPinEnums.eTypeTraceability.Responde.ToString(), "000", JsonConvert.SerializeObject(gpinResponseResult));
 
                 return gpinResponseResult;
             }
             catch (Exception exc)
             {
-                var logMessage = exc.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", logMessage);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + "LogGenerarPin.log", exc.Message);
 
                 var parametro = exc.Message.Split(":".ToCharArray())[0];
                 var mensajeBD = exc.Message.Split("-".ToCharArray())[0];

@@ -68,13 +68,7 @@ namespace Gartano.GeneracionPin.Entidades.Enums
             /// <summary>
             /// Trazar toda la informaci&oacute;n del m&eacute;todo
             /// </summary>
-            Details = 3,
-            /// <summary>
-            /// Niveles que se comparan con LEVELLOG: errores, entrada/salida y detalle
-            /// </summary>
-            Error = 1,
-            LevelTrace = 2,
-            Method = 3
+            Details = 3
         }
         #endregion
 

@@ -106,7 +106,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                             strGenerateQR = objGpinClienteQRNeg.GenerarQR(objGConfiguracionQR, jsonQR);
                             jsonRequestNotification = ArmarMensajeNotificacion(objGpinMedioEnvio.VchNombreMedioEnvio, objGConfiguracionQR, UrlNotificacionQR(objClientePin), strGenerateQR);
                         }
-                        objNotificationResult = JsonConvert.DeserializeObject<GpinNotificationResult>(EnviarNotificacion(strGuidTraceParent, objGpinMedioEnvio.VchNombreMedioEnvio.Trim(), objClientePin, jsonRequestNotification, intTipoGeneracion).ToString());
+                        objNotificationResult = JsonConvert.DeserializeObject<GpinNotificationResult>(EnviarNotificacion(strGuidTraceParent, objGpinMedioEnvio.VchNombreMedioEnvio.Trim(), objClientePin, jsonRequestNotification, intTipoGeneracion));
                         if (objNotificationResult.isValid)
                         {
                             strPinSend = _objComponenteValidacionesResponseResult.AgregarMensajeDinamico("7062", "");
@@ -131,7 +131,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                         };
 
                         GpinEstadoPin objGpinEstadoPinRequest = _objClientEstadoPiNeg.ObtenerEstadosPinxNombre("INACTIVO");
-                        objGpinClienteValidarPin.EstadoId = objGpinEstadoPinRequest.IEstadoPinId != null ? (long?)objGpinEstadoPinRequest.IEstadoPinId : null;
+                        objGpinClienteValidarPin.EstadoId = objGpinEstadoPinRequest.IEstadoPinId;
 
 
                         _objClienteneg.ActualizarEstadoPin(objGpinClienteValidarPin, blnCountObligatorias);
@@ -152,20 +152,18 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                             objClientePin.TiempoMinutosExpiracion = _objClientSistemaOperacionNeg.ObtenerTiempoExpiracionSistemaOperacion(requestSistemaOperacion);
                         }
 
-                        long? returnIdReporte = 0;
-
-                        returnIdReporte = _objClienteneg.IngresarReporte(objClientePin);
+                        long returnIdReporte = _objClienteneg.IngresarReporte(objClientePin);
 
 
                         if (objClientePin.ListadoPropiedades != null)
                         {
-                            _objClienteneg.IngresarReportePropiedades(objClientePin, (long)returnIdReporte, blnCountObligatorias);
+                            _objClienteneg.IngresarReportePropiedades(objClientePin, returnIdReporte, blnCountObligatorias);
 
                         }
 
                         if (intTipoGeneracion == 2 & blnEnviarNotificacion)
                         {
-                            _objConfiguracionQR.IngresarReporteQR((long)returnIdReporte, strGenerateQR);
+                            _objConfiguracionQR.IngresarReporteQR(returnIdReporte, strGenerateQR);
                         }
 
                         objRespuestaGenerarPin.EsValido = true;
@@ -210,8 +208,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                         }
                     }
 
-                    string strMensajeLog = ex.Message;
-                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
+                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", ex.Message);
                     objRespuestaGenerarPin.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
 
                     GpinLogError LogEntity = new GpinLogError();
@@ -429,7 +426,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                                         objRespuestaValidarPin.MensajeResult = "NoEsValido";
                                         objRespuestaValidarPin.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
                                         var objGpinEstadoPin = _objClientEstadoPiNeg.ObtenerEstadosPinxNombre("INACTIVO");
-                                        objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId != null ? (long?)objGpinEstadoPin.IEstadoPinId : null;
+                                        objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId;
                                         objClienteValidarPin.Pin = null;
                                         _objClienteneg.ActualizarEstadoPin(objClienteValidarPin, blnCountObligatorias);
                                     }
@@ -445,7 +442,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                                 else
                                 {
                                     var objGpinEstadoPin = _objClientEstadoPiNeg.ObtenerEstadosPinxNombre("CONFIRMADO");
-                                    objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId != null ? (long?)objGpinEstadoPin.IEstadoPinId : null;
+                                    objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId;
                                     _objClienteneg.ActualizarEstadoPin(objClienteValidarPin, blnCountObligatorias);
 
                                     objRespuestaValidarPin.EsValido = true;
@@ -462,13 +459,13 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                                 objRespuestaValidarPin.MensajeResult = "NoEsValido";
                                 objRespuestaValidarPin.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
                                 var objGpinEstadoPin = _objClientEstadoPiNeg.ObtenerEstadosPinxNombre("INACTIVO");
-                                objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId != null ? (long?)objGpinEstadoPin.IEstadoPinId : null;
+                                objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId;
                                 _objClienteneg.ActualizarEstadoPin(objClienteValidarPin, blnCountObligatorias);
                             }
                             else
                             {
                                 var objGpinEstadoPin = _objClientEstadoPiNeg.ObtenerEstadosPinxNombre("CONFIRMADO");
-                                objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId != null ? (long?)objGpinEstadoPin.IEstadoPinId : null;
+                                objClienteValidarPin.EstadoId = objGpinEstadoPin.IEstadoPinId;
                                 _objClienteneg.ActualizarEstadoPin(objClienteValidarPin, blnCountObligatorias);
 
                                 objRespuestaValidarPin.EsValido = true;
@@ -511,8 +508,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                         _objComponenteValidacionesResponseResult.AgregarMensajeValidacion("7022");
                     }
 
-                    string strMensajeLog = ex.Message;
-                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
+                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", ex.Message);
                     objRespuestaValidarPin.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
 
                     GpinLogError LogEntity = new GpinLogError();
@@ -549,8 +545,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
             try
             {
-                HttpWebRequest httpWebRequest = null;
-                httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["EMAILNOTIFICACION"].ToString());
+                HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["EMAILNOTIFICACION"].ToString());
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Method = "PUT";
                 string userNotification = System.Configuration.ConfigurationManager.AppSettings["USUARIONOTIFICACION"].ToString();
@@ -564,7 +559,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                 string communicationOriginPin = objClientePin.ListadoPropiedades.FirstOrDefault(propiedad => propiedad.Nombre.ToUpper() == "COMMUNICATIONORIGIN").Valor;
 
 
-                string jsonRequestNotification = objConfiguracionNeg.GetParameter(41);
+                string jsonRequestNotification = objConfiguracionNeg.GetParameter((int)ParametersEnum.PARAMETERNOTIFICACION);
                 JObject joRequestNotification = (JObject)JsonConvert.DeserializeObject(jsonRequestNotification);
 
                 string strCommunication = _objClientSistemaOperacionNeg.ObtenerCommunicationtype(objGpinSistemaOperacion);
@@ -578,7 +573,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                         + "\",\t\t\"requestDate\": \"" + DateTime.Now.ToString("o")
                         + "\",\t\t\"ipApplication\": \"" + joRequestNotification.Value<string>("CONTROLIPAPPLICATION")
                         + "\",\t\t\"traceabilityId\": \"" + joRequestNotification.Value<string>("CONTROLTRACEABILITYID")
-                        + "\"\t},\t\"message\": \"{   \\\"pushType\\\": \\\"SINGLE\\\",  \\\"typeCostumer\\\": \\\"MULTIPLAY\\\",  \\\"messageBox\\\": [     {       \\\"messageChannel\\\": \\\"" + strMedioEnvio.ToString()
+                        + "\"\t},\t\"message\": \"{   \\\"pushType\\\": \\\"SINGLE\\\",  \\\"typeCostumer\\\": \\\"MULTIPLAY\\\",  \\\"messageBox\\\": [     {       \\\"messageChannel\\\": \\\"" + strMedioEnvio
                         + "\\\",     \\\"messageBox\\\": [         {           \\\"customerId\\\": \\\"" + EscaparValorMensaje(objClientePin.ClienteId)
                         + "\\\",          \\\"customerBox\\\": \\\"" + EscaparValorMensaje(objClientePin.vchDatoMedioEnvio)
                         + "\\\"         }       ]     }   ],   \\\"profileId\\\": [     \\\"" + EscaparValorMensaje(profileIdPin)
@@ -601,7 +596,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
                     jsonOper = (intTipoGeneracion == 2 & objClientePin.MedioEnvioId == 1) ? jsonOper : jsonOper.Replace(jsonOper.Substring(jsonOper.IndexOf("\\\"$PIN\\\": \\\"", strContent.Length), "\\\"$PIN\\\": \\\"".Length + strContent.Length + 1), "\\\"$PIN\\\": \\\"" + objClientePin.Pin);
                     jsonOper = jsonOper.Replace("\"password\": \"" + joRequestNotification.Value<string>("CONTROLPASSWORD") + "\"", "\"password\": \"****\"");
-                    _objGpinTraceabilityNeg.InsertTraceabilityNg(strGuidTraceParent, strGuid, Convert.ToInt32(eLevelTraceability.Method), "CapaServicio::" + metodo.Name, eTypeTraceability.request.ToString(), "000", jsonOper);
+                    _objGpinTraceabilityNeg.InsertTraceabilityNg(strGuidTraceParent, strGuid, Convert.ToInt32(eLevelTraceability.Details), "CapaServicio::" + metodo.Name, eTypeTraceability.request.ToString(), "000", jsonOper);
 
                     streamWriter.Write(json);
                     streamWriter.Flush();
@@ -612,12 +607,12 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                 {
                     strResultado = streamReader.ReadToEnd();
                 }
-                _objGpinTraceabilityNeg.InsertTraceabilityNg(strGuidTraceParent, strGuid, Convert.ToInt32(eLevelTraceability.Method), "CapaServicio::" + metodo.Name, eTypeTraceability.response.ToString(), "000", JsonConvert.SerializeObject(strResultado));
+                _objGpinTraceabilityNeg.InsertTraceabilityNg(strGuidTraceParent, strGuid, Convert.ToInt32(eLevelTraceability.Details), "CapaServicio::" + metodo.Name, eTypeTraceability.response.ToString(), "000", JsonConvert.SerializeObject(strResultado));
             }
             catch (Exception ex)
             {
                 var jsonResult = new GpinNotificationResult();
-                _objGpinTraceabilityNeg.InsertTraceabilityNg(strGuidTraceParent, strGuid, Convert.ToInt32(eLevelTraceability.Error), "CapaServicio::" + metodo.Name, eTypeTraceability.error.ToString(), "000", JsonConvert.SerializeObject(ex.Message));
+                _objGpinTraceabilityNeg.InsertTraceabilityNg(strGuidTraceParent, strGuid, Convert.ToInt32(eLevelTraceability.Errors), "CapaServicio::" + metodo.Name, eTypeTraceability.error.ToString(), "000", JsonConvert.SerializeObject(ex.Message));
                 jsonResult.isValid = false;
                 jsonResult.message = ex.Message;
 
@@ -1054,26 +1049,26 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             
             DateTime validarBloqueoVigente = _objClientesBloqueadosNeg.ConsultaUltimoPinCliente(objSistemaOperacion.ISistemaId, objSistemaOperacion.IOperacionId, objClientePin.ClienteId);
             string resultadoBloqueoVigente = "";
-            string f1 = validarBloqueoVigente.ToString("MM/dd/yyyy hh:mm:ss.fff tt");
+            string strFechaUltimoPin = validarBloqueoVigente.ToString("MM/dd/yyyy hh:mm:ss.fff tt");
             if (objSistemaOperacion.IRangoBloqueo == null && objSistemaOperacion.IRangoBloqueo == 0) {
                 return resultadoBloqueoVigente;
             } else if (objSistemaOperacion.IRangoBloqueo == 1) {
-                validarBloqueoVigente = validarBloqueoVigente.AddMinutes((double)(long)objSistemaOperacion.IRangoBloqueoValor);
+                validarBloqueoVigente = validarBloqueoVigente.AddMinutes((double)objSistemaOperacion.IRangoBloqueoValor);
             } else if (objSistemaOperacion.IRangoBloqueo == 2) {
-                validarBloqueoVigente = validarBloqueoVigente.AddHours((double)(long)objSistemaOperacion.IRangoBloqueoValor);
+                validarBloqueoVigente = validarBloqueoVigente.AddHours((double)objSistemaOperacion.IRangoBloqueoValor);
             } else if (objSistemaOperacion.IRangoBloqueo == 3) {
                 validarBloqueoVigente = validarBloqueoVigente.AddDays((double)((long)objSistemaOperacion.IRangoBloqueoValor * 7));
             } else if (objSistemaOperacion.IRangoBloqueo == 4) {
-                validarBloqueoVigente = validarBloqueoVigente.AddDays((double)(long)objSistemaOperacion.IRangoBloqueoValor);
+                validarBloqueoVigente = validarBloqueoVigente.AddDays((double)objSistemaOperacion.IRangoBloqueoValor);
             } else if (objSistemaOperacion.IRangoBloqueo == 5) {
 
-                validarBloqueoVigente = validarBloqueoVigente.AddMonths((int)(long)objSistemaOperacion.IRangoBloqueoValor);
+                validarBloqueoVigente = validarBloqueoVigente.AddMonths((int)objSistemaOperacion.IRangoBloqueoValor);
             } else if (objSistemaOperacion.IRangoBloqueo == 6) {
-                validarBloqueoVigente = validarBloqueoVigente.AddYears((int)(long)objSistemaOperacion.IRangoBloqueoValor);
+                validarBloqueoVigente = validarBloqueoVigente.AddYears((int)objSistemaOperacion.IRangoBloqueoValor);
             }
 
             if (validarBloqueoVigente >= DateTime.Now){
-                return f1;
+                return strFechaUltimoPin;
             } else {
                 return resultadoBloqueoVigente;
             }
@@ -1340,8 +1335,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             int cantidad = 0;
             if (lstPropiedades != null)
             {
-                List<Propiedad> lstPropObligatorias = new List<Propiedad>();
-                lstPropObligatorias = _objClientSistemaOperacionNeg.ObtenerPropiedadesObligatorias(new Propiedad { IdSistemaOperacion = intISistemaOperacionId });
+                List<Propiedad> lstPropObligatorias = _objClientSistemaOperacionNeg.ObtenerPropiedadesObligatorias(new Propiedad { IdSistemaOperacion = intISistemaOperacionId });
                 if (lstPropObligatorias != null && lstPropObligatorias.Count() != 0)
                 {
                     GPinPropiedades objGPinPropiedades = new GPinPropiedades();
@@ -1349,7 +1343,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     GPinPropiedades objLstPropiedadesObligatoriasProfileId = _objClientPropiedadesNeg.ValidarExistePropiedad(objGPinPropiedades);
                     for (int i = 0; i < lstPropObligatorias.Count(); i++)
                     {
-                        if (lstPropObligatorias[i].IdPropiedad == (long?)objLstPropiedadesObligatoriasProfileId.IIDPROPIEDADES)
+                        if (lstPropObligatorias[i].IdPropiedad == objLstPropiedadesObligatoriasProfileId.IIDPROPIEDADES)
                         {
                             cantidad++;
                         }
@@ -1358,7 +1352,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     GPinPropiedades objLstPropiedadesObligatoriasComunicationOrigin = _objClientPropiedadesNeg.ValidarExistePropiedad(objGPinPropiedades);
                     for (int i = 0; i < lstPropObligatorias.Count(); i++)
                     {
-                        if (lstPropObligatorias[i].IdPropiedad == (long?)objLstPropiedadesObligatoriasComunicationOrigin.IIDPROPIEDADES)
+                        if (lstPropObligatorias[i].IdPropiedad == objLstPropiedadesObligatoriasComunicationOrigin.IIDPROPIEDADES)
                         {
                             cantidad++;
                         }
@@ -1420,7 +1414,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                             }
                             else
                             {
-                                objPropiedad.IdPropiedad = (long?)objLstPropiedadesObligatorias.IIDPROPIEDADES;
+                                objPropiedad.IdPropiedad = objLstPropiedadesObligatorias.IIDPROPIEDADES;
                                 //Validación de combinación de sistema, operación y nombre de la propiedad, si existe obtiene la obligatoriedad de la propiedad.
                                 objPropiedad.IdSistemaOperacion = intISistemaOperacionId;
                                 if (!_objClientSistemaOperacionNeg.ValidarExisteSistemaOperacionxPropiedad(objPropiedad))
@@ -1497,8 +1491,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             }
             else
             {
-                List<Propiedad> lstPropObligatorias = new List<Propiedad>();
-                lstPropObligatorias = _objClientSistemaOperacionNeg.ObtenerPropiedadesObligatorias(new Propiedad { IdSistemaOperacion = intISistemaOperacionId });
+                List<Propiedad> lstPropObligatorias = _objClientSistemaOperacionNeg.ObtenerPropiedadesObligatorias(new Propiedad { IdSistemaOperacion = intISistemaOperacionId });
                 if (lstPropObligatorias != null && lstPropObligatorias.Count() != 0)
                 {
                     GPinPropiedades objGPinPropiedades = new GPinPropiedades();
@@ -1506,7 +1499,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     GPinPropiedades objLstPropiedadesObligatoriasProfileId = _objClientPropiedadesNeg.ValidarExistePropiedad(objGPinPropiedades);
                     for (int i = 0; i < lstPropObligatorias.Count(); i++)
                     {
-                        if (lstPropObligatorias[i].IdPropiedad == (long?)objLstPropiedadesObligatoriasProfileId.IIDPROPIEDADES)
+                        if (lstPropObligatorias[i].IdPropiedad == objLstPropiedadesObligatoriasProfileId.IIDPROPIEDADES)
                         {
                             cantidad++;
                         }
@@ -1515,7 +1508,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     GPinPropiedades objLstPropiedadesObligatoriasComunicationOrigin = _objClientPropiedadesNeg.ValidarExistePropiedad(objGPinPropiedades);
                     for (int i = 0; i < lstPropObligatorias.Count(); i++)
                     {
-                        if (lstPropObligatorias[i].IdPropiedad == (long?)objLstPropiedadesObligatoriasComunicationOrigin.IIDPROPIEDADES)
+                        if (lstPropObligatorias[i].IdPropiedad == objLstPropiedadesObligatoriasComunicationOrigin.IIDPROPIEDADES)
                         {
                             cantidad++;
                         }
@@ -1549,8 +1542,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
             if (lstPropiedades != null)
             {
-                List<Propiedad> lstPropObligatorias = new List<Propiedad>();
-                lstPropObligatorias = _objClientSistemaOperacionNeg.ObtenerPropiedadesObligatorias(new Propiedad { IdSistemaOperacion = intISistemaOperacionId });
+                List<Propiedad> lstPropObligatorias = _objClientSistemaOperacionNeg.ObtenerPropiedadesObligatorias(new Propiedad { IdSistemaOperacion = intISistemaOperacionId });
                 if (lstPropObligatorias != null)
                 {
                     if (lstPropObligatorias.Count() != 0)
@@ -1585,7 +1577,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                                 }
                                 else
                                 {
-                                    objPropiedad.IdPropiedad = (long?)objLstPropiedadesObligatorias.IIDPROPIEDADES;
+                                    objPropiedad.IdPropiedad = objLstPropiedadesObligatorias.IIDPROPIEDADES;
                                     //Validación de combinación de sistema, operación y nombre de la propiedad, si existe obtiene la obligatoriedad de la propiedad.
                                     objPropiedad.IdSistemaOperacion = intISistemaOperacionId;
                                     if (!_objClientSistemaOperacionNeg.ValidarExisteSistemaOperacionxPropiedad(objPropiedad))
@@ -1667,8 +1659,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                 catch (Exception ex)
                 {
 
-                    string strMensajeLog = ex.Message;
-                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
+                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", ex.Message);
                     objResponseAuditoriaPin.EsValido = false;
                     objResponseAuditoriaPin.MensajeResult = _objComponenteValidacionesResponseResult.AgregarMensajeDinamico("7055","");
                     objResponseAuditoriaPin.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
@@ -1733,12 +1724,12 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
         public string UrlNotificacionQR(GpinClientePin objClientePin)
         {
-            GpinConfiguracionNeg _objConfiguracionNeg = new GpinConfiguracionNeg();
+            GpinConfiguracionNeg objConfiguracionNeg = new GpinConfiguracionNeg();
             string clvEncriptada = EncriptarDatos(objClientePin.ClienteId + "][" + objClientePin.Pin);
-            return _objConfiguracionNeg.GetParameter(21) + clvEncriptada;
+            return objConfiguracionNeg.GetParameter((int)ParametersEnum.URLAPIQR) + clvEncriptada;
         }
 
-        public string ArmarRequestValidacionPin(GpinClientePin objClientePin, string objPinGenerado)
+        public string ArmarRequestValidacionPin(GpinClientePin objClientePin, string strPinGenerado)
         {
             GpinClienteValidarPin objClienteValidarPin = new GpinClienteValidarPin();
             GpinSeguridad objSeguridad = new GpinSeguridad{ IdSistema = objClientePin.SistemaId};
@@ -1748,13 +1739,11 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             objClienteValidarPin.OperacionId = objClientePin.OperacionId;
             objClienteValidarPin.SistemaId = objClientePin.SistemaId;
             objClienteValidarPin.vchUsuario = objClientePin.vchUsuario;
-            objClienteValidarPin.Pin = objPinGenerado;
+            objClienteValidarPin.Pin = strPinGenerado;
 
             objSeguridad.Codigo = EncriptarRequestQR(objClienteValidarPin);
 
-            var strRequest = ConvertirABase64(JsonConvert.SerializeObject(objSeguridad));
-
-            return strRequest;
+            return ConvertirABase64(JsonConvert.SerializeObject(objSeguridad));
         }
 
         public static string ConvertirABase64(string strTexto)
@@ -1785,17 +1774,17 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
             return strJson;
         }
-        public GpinResponseResult ConsultarQR(GpinClienteConsultarQr strIClientID_Pin)
+        public GpinResponseResult ConsultarQR(GpinClienteConsultarQr objClienteConsultarQr)
         {
             GpinResponseResult objRespuestaConsultarQR = new GpinResponseResult();
             string strResultado = "";
             try
             {
                 ///QUITAMOS LOS ESPACIOS INDEBIDOS POR UN SIGNO + QUE ES EL QUE DEBE IR PRESENTE
-                strIClientID_Pin.GpinClientePin = strIClientID_Pin.GpinClientePin.Replace(" ", "+");
+                objClienteConsultarQr.GpinClientePin = objClienteConsultarQr.GpinClientePin.Replace(" ", "+");
 
                 ///DESENCRIPTAMOS EL VALOR QUE NOS VIENE POR EL MÉTODO
-                string desencriptaKeys = DesencriptarDatos(strIClientID_Pin.GpinClientePin);
+                string desencriptaKeys = DesencriptarDatos(objClienteConsultarQr.GpinClientePin);
 
                 ///SEPARAMOS EL CLIENTEID Y EL PIN 
                 string[] trazos = desencriptaKeys.Split(new[] { ']', '[' });
@@ -1811,8 +1800,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             catch (Exception ex)
             {
                 _objComponenteValidacionesResponseResult.AgregarMensajeValidacion("7066");
-                string strMensajeLog = ex.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", ex.Message);
                 objRespuestaConsultarQR.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
                 GpinLogError LogEntity = new GpinLogError();
                 LogEntity.Usuario = "UserConsultarQr";
@@ -1852,8 +1840,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             catch (Exception ex)
             {
                 _objComponenteValidacionesResponseResult.AgregarMensajeValidacion("7065");
-                string strMensajeLog = ex.Message;
-                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
+                Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", ex.Message);
                 objRespuestaValidarQR.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
                 GpinLogError LogEntity = new GpinLogError();
                 LogEntity.Usuario = "UserValidarQR";
@@ -1931,7 +1918,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     };
 
                     GpinEstadoPin objGpinEstadoPinRequest = _objClientEstadoPiNeg.ObtenerEstadosPinxNombre("INACTIVO");
-                    objGpinClienteValidarPin.EstadoId = objGpinEstadoPinRequest.IEstadoPinId != null ? (long?)objGpinEstadoPinRequest.IEstadoPinId : null;
+                    objGpinClienteValidarPin.EstadoId = objGpinEstadoPinRequest.IEstadoPinId;
 
 
                     _objClienteneg.ActualizarEstadoPin(objGpinClienteValidarPin, blnCountObligatorias);
@@ -1978,8 +1965,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                         }
                     }
 
-                    string strMensajeLog = ex.Message;
-                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", strMensajeLog);
+                    Bitacora.Escribir(HostingEnvironment.ApplicationPhysicalPath + @"LogGenerarPin.log", ex.Message);
                     objGpinRespuestaMigrarPin.ListExcepcionResult = _objComponenteValidacionesResponseResult.ListExcepcionResult;
 
                     GpinLogError LogEntity = new GpinLogError();
