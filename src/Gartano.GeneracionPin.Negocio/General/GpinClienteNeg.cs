@@ -295,7 +295,7 @@ namespace Gartano.GeneracionPin.Negocio.General
             {
                 objElementClientePin = lstClientePin.FirstOrDefault();
 
-                if ((objElementClientePin.FechadeCreación.Value.AddMinutes((double)objElementClientePin.TiempoMinutosExpiracion.Value) - DateTime.Now).TotalMinutes <= 0)
+                if ((objElementClientePin.FechadeCreación.Value.AddMinutes(objElementClientePin.TiempoMinutosExpiracion.Value) - DateTime.Now).TotalMinutes <= 0)
                 {
                     blnFechaExpirada = true;
                 }
@@ -378,7 +378,6 @@ namespace Gartano.GeneracionPin.Negocio.General
 
         public int ObtenerCantidadPinxCliente(GpinClientePin objGpinClientePin, GpinSistemaOperacion objGpinSistemaOperacion)
         {
-            int intEmitidosDisponibles;
             GpinClienteGeneracion objGpinCliente = _objGpinClienteDALC.ObtenerClienteGeneracion(Convert.ToInt32(objGpinSistemaOperacion.ISistemaOperacionId), objGpinClientePin.ClienteId);
 
             DateTime nuevaFecha = new DateTime();
@@ -439,9 +438,7 @@ namespace Gartano.GeneracionPin.Negocio.General
                 _objGpinClienteDALC.InsertarClienteRangoGeneracion(objGpinCliente);
             }
 
-            intEmitidosDisponibles = _objGpinClienteDALC.ObtenerCantidadPinxCliente(objGpinClientePin);
-
-            return intEmitidosDisponibles;
+            return _objGpinClienteDALC.ObtenerCantidadPinxCliente(objGpinClientePin);
         }
 
 

@@ -26,19 +26,14 @@ namespace Gartano.GeneracionPin.Negocio.General
         /// <returns></returns>
         public string GenerarQR(GpinConfiguracionQR objGpinConfiguracionQR, string strRqValidarPin)
         {
-            var objResponse = string.Empty;
-
             BarcodeSettings.ApplyKey("SPIRE_BARCODE_LICENSE_KEY");
-            BarcodeSettings settings = new BarcodeSettings();
+            BarcodeSettings settings = AplicarConfigQr(objGpinConfiguracionQR);
 
-            settings = AplicarConfigQr(objGpinConfiguracionQR);
+            settings.Data = strRqValidarPin;
 
-            string strImagenQR = strRqValidarPin;
-            settings.Data = strImagenQR;
-
-            if (strImagenQR != null && strImagenQR.Length > 0)
+            if (strRqValidarPin != null && strRqValidarPin.Length > 0)
             {
-                settings.Data = strImagenQR;
+                settings.Data = strRqValidarPin;
             }
 
             BarCodeGenerator generator = new BarCodeGenerator(settings);
@@ -46,9 +41,7 @@ namespace Gartano.GeneracionPin.Negocio.General
             Image imagen = generator.GenerateImage();
 
             ImageConverter converter = new ImageConverter();
-            objResponse = Convert.ToBase64String((byte[])converter.ConvertTo(imagen, typeof(byte[])));
-
-            return objResponse;
+            return Convert.ToBase64String((byte[])converter.ConvertTo(imagen, typeof(byte[])));
         }
 
         /// <summary>
@@ -73,14 +66,12 @@ namespace Gartano.GeneracionPin.Negocio.General
 
             if (objGpinConfiguracionQR.VColorFondo != null)
             {
-                var colorParse = objGpinConfiguracionQR.VColorFondo;
-                objSettings.BackColor = Color.FromName(colorParse);
+                objSettings.BackColor = Color.FromName(objGpinConfiguracionQR.VColorFondo);
             }
 
             if (objGpinConfiguracionQR.VColorLetra != null)
             {
-                var colorParse = objGpinConfiguracionQR.VColorLetra;
-                objSettings.ForeColor = Color.FromName(colorParse);
+                objSettings.ForeColor = Color.FromName(objGpinConfiguracionQR.VColorLetra);
             }
 
             if (objGpinConfiguracionQR.VAncho != null && objGpinConfiguracionQR.VAncho.Length > 0 && Int16.TryParse(objGpinConfiguracionQR.VAncho, out intVAncho))
@@ -161,9 +152,8 @@ namespace Gartano.GeneracionPin.Negocio.General
         /// <returns></returns>
         public string Gpin_ClienteQR_Consultar(string strClienteId, string strPin)
         {
-            GpinClienteQRDALC objClientConfiguracionDalc = new GpinClienteQRDALC();
-            var objResponse = objClientConfiguracionDalc.GpinClienteQRConsultarDALC(strClienteId, strPin);
-            return objResponse;
+            GpinClienteQRDALC objGpinClienteQRDALC = new GpinClienteQRDALC();
+            return objGpinClienteQRDALC.GpinClienteQRConsultarDALC(strClienteId, strPin);
         }
     }
 }

@@ -18,11 +18,9 @@ namespace Gartano.GeneracionPin.Negocio.General
             _objClientConfiguracionDalc = new GpinConfiguracionQrDALC();
         }
 
-        public string IngresarReporteQR(long intClienteId, string strQr)
+        public string IngresarReporteQR(long lngClientePinId, string strQr)
         {
-            var intResultado = _objClientConfiguracionDalc.GpinQRInsertar(intClienteId, strQr);
-            return intResultado;
-           
+            return _objClientConfiguracionDalc.GpinQRInsertar(lngClientePinId, strQr);
         }
 
         public GpinConfiguracionQR GPIN_ConfiguracionQR_Consultar(int intSistemaOperacionId)

@@ -35,15 +35,11 @@ namespace Gartano.GeneracionPin.Negocio.General
 
         public void AgregarMensajeValidacionDinamico(string strCodigoInternoApp, string strDatoDinamico)
         {
-            string strDatoDinam = strDatoDinamico;
-            string strDescripcion;
             ExcepcionResult objResult = ObtenerExcepcionResultxCodigoInterno(strCodigoInternoApp);
 
             if (objResult != null)
             {
-                strDescripcion = objResult.Descripcion.ToString().Replace(strConstReplace, strDatoDinam);
-
-                objResult.Descripcion = strDescripcion;
+                objResult.Descripcion = objResult.Descripcion.Replace(strConstReplace, strDatoDinamico);
                 _objExcepcionResult.Add(objResult);
             }
         }
@@ -77,7 +73,7 @@ namespace Gartano.GeneracionPin.Negocio.General
             ExcepcionResult objResult = ObtenerExcepcionResultxCodigoInterno(strCodigoInternoApp);
             if (objResult != null)
             {
-                strMensajeRetorno = objResult.Descripcion.ToString().Replace(strConstReplace, strDatoDinamico);
+                strMensajeRetorno = objResult.Descripcion.Replace(strConstReplace, strDatoDinamico);
             }
 
             return strMensajeRetorno;

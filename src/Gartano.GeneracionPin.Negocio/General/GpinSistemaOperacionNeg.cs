@@ -31,15 +31,15 @@ namespace Gartano.GeneracionPin.Negocio.General
         }
         public bool ValidarExisteSistemaxOperacion(GpinSistemaOperacion objGpinSistemaOperacion)
         {
-            bool blnEsPinNumerico = false;
+            bool blnExisteSistemaxOperacion = false;
 
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                blnEsPinNumerico = true;
+                blnExisteSistemaxOperacion = true;
             }
 
-            return blnEsPinNumerico;
+            return blnExisteSistemaxOperacion;
         }
 
         public bool EsPorNumeroIntentosSistemaOperacion(GpinSistemaOperacion objGpinSistemaOperacion)
@@ -49,14 +49,14 @@ namespace Gartano.GeneracionPin.Negocio.General
                 List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
                 if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
                 {
-                    GpinSistemaOperacion objListaGpinSistemaOperacionO = objListaGpinSistemaOperacion.FirstOrDefault();
-                    if (objListaGpinSistemaOperacionO.INumeroIntentosExpiracion.HasValue)
+                    GpinSistemaOperacion objSistemaOperacion = objListaGpinSistemaOperacion.FirstOrDefault();
+                    if (objSistemaOperacion.INumeroIntentosExpiracion.HasValue)
                     {
-                        if (objListaGpinSistemaOperacionO.ITiempoMinutosExpiracion.HasValue)
+                        if (objSistemaOperacion.ITiempoMinutosExpiracion.HasValue)
                         {
-                            if (objListaGpinSistemaOperacionO.INumeroIntentosExpiracion.Value > 0)
+                            if (objSistemaOperacion.INumeroIntentosExpiracion.Value > 0)
                             {
-                                if (objListaGpinSistemaOperacionO.INumeroIntentosExpiracion.Value > objListaGpinSistemaOperacionO.ITiempoMinutosExpiracion.Value)
+                                if (objSistemaOperacion.INumeroIntentosExpiracion.Value > objSistemaOperacion.ITiempoMinutosExpiracion.Value)
                                 {
                                     blnEsPornumeroIntentos = true;
                                 }
@@ -78,8 +78,8 @@ namespace Gartano.GeneracionPin.Negocio.General
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                GpinSistemaOperacion objListaGpinSistemaOperacionO = objListaGpinSistemaOperacion.FirstOrDefault();
-                longNumeroIntentos = objListaGpinSistemaOperacionO.INumeroIntentosExpiracion.HasValue ? objListaGpinSistemaOperacionO.INumeroIntentosExpiracion.Value : 0;
+                GpinSistemaOperacion objSistemaOperacion = objListaGpinSistemaOperacion.FirstOrDefault();
+                longNumeroIntentos = objSistemaOperacion.INumeroIntentosExpiracion.HasValue ? objSistemaOperacion.INumeroIntentosExpiracion.Value : 0;
             }
 
             return longNumeroIntentos;
@@ -91,8 +91,8 @@ namespace Gartano.GeneracionPin.Negocio.General
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                GpinSistemaOperacion objListaGpinSistemaOperacionO = objListaGpinSistemaOperacion.FirstOrDefault();
-                longTiempoMinutos = objListaGpinSistemaOperacionO.ITiempoMinutosExpiracion.HasValue ? objListaGpinSistemaOperacionO.ITiempoMinutosExpiracion.Value : 0;
+                GpinSistemaOperacion objSistemaOperacion = objListaGpinSistemaOperacion.FirstOrDefault();
+                longTiempoMinutos = objSistemaOperacion.ITiempoMinutosExpiracion.HasValue ? objSistemaOperacion.ITiempoMinutosExpiracion.Value : 0;
             }
 
             return longTiempoMinutos;
@@ -100,39 +100,39 @@ namespace Gartano.GeneracionPin.Negocio.General
 
         public long ObtenerILongitudPin(GpinSistemaOperacion objGpinSistemaOperacion)
         {
-            long longTiempoMinutos = 0;
+            long longLongitudPin = 0;
 
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                GpinSistemaOperacion objListaGpinSistemaOperacionO = objListaGpinSistemaOperacion.FirstOrDefault();
-                longTiempoMinutos = objListaGpinSistemaOperacionO.ILongitudPin.HasValue ? objListaGpinSistemaOperacionO.ILongitudPin.Value : 0;
+                GpinSistemaOperacion objSistemaOperacion = objListaGpinSistemaOperacion.FirstOrDefault();
+                longLongitudPin = objSistemaOperacion.ILongitudPin.HasValue ? objSistemaOperacion.ILongitudPin.Value : 0;
             }
 
-            return longTiempoMinutos;
+            return longLongitudPin;
         }
 
         public bool ValidarExisteSistemaOperacionxPropiedad(Propiedad objPropiedad)
         {
-            bool blnEsPinNumerico = false;
+            bool blnExistePropiedad = false;
 
-            List<Propiedad> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacionPropiedad(objPropiedad);
-            if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
+            List<Propiedad> objListaPropiedades = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacionPropiedad(objPropiedad);
+            if (objListaPropiedades != null && objListaPropiedades.Any())
             {
-                blnEsPinNumerico = true;
+                blnExistePropiedad = true;
             }
 
-            return blnEsPinNumerico;
+            return blnExistePropiedad;
         }
 
         public Propiedad OptenerSistemaOperacionxPropiedad(Propiedad objPropiedad)
         {
             Propiedad objPropiedadConfig = null;
 
-            List<Propiedad> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacionPropiedad(objPropiedad);
-            if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
+            List<Propiedad> objListaPropiedades = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacionPropiedad(objPropiedad);
+            if (objListaPropiedades != null && objListaPropiedades.Any())
             {
-                objPropiedadConfig = objListaGpinSistemaOperacion.FirstOrDefault();
+                objPropiedadConfig = objListaPropiedades.FirstOrDefault();
             }
 
             return objPropiedadConfig;
@@ -152,7 +152,7 @@ namespace Gartano.GeneracionPin.Negocio.General
 
         internal List<Propiedad> ObtenerPropiedadesObligatorias(Propiedad objPropiedad)
         {
-            return _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacionPropiedad(objPropiedad); ;
+            return _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacionPropiedad(objPropiedad);
 
         }
 
@@ -198,14 +198,14 @@ namespace Gartano.GeneracionPin.Negocio.General
         public string ObtenerCommunicationtype(GpinSistemaOperacion objGpinSistemaOperacion)
         {
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
-            string strIdTipoGeneracion = "";
+            string strCommunicationType = "";
 
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                strIdTipoGeneracion = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VCHCommunicationType;
+                strCommunicationType = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VCHCommunicationType;
             }
 
-            return strIdTipoGeneracion;
+            return strCommunicationType;
         }
 
         public bool ValidarEnvioNotificacion(GpinSistemaOperacion objGpinSistemaOperacion)
@@ -233,39 +233,39 @@ namespace Gartano.GeneracionPin.Negocio.General
         public string ObtenerPlantillaSms(GpinSistemaOperacion objGpinSistemaOperacion)
         {
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
-            string strIdTipoGeneracion = "";
+            string strPlantillaSms = "";
 
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                strIdTipoGeneracion = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VPlantillaSms;
+                strPlantillaSms = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VPlantillaSms;
             }
 
-            return strIdTipoGeneracion;
+            return strPlantillaSms;
         }
         public string ObtenerPlantillaSmtp(GpinSistemaOperacion objGpinSistemaOperacion)
         {
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
-            string strIdTipoGeneracion = "";
+            string strPlantillaSmtp = "";
 
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                strIdTipoGeneracion = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VPlantillaSmtp;
+                strPlantillaSmtp = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VPlantillaSmtp;
             }
 
-            return strIdTipoGeneracion;
+            return strPlantillaSmtp;
         }
 
         public string ObtenerSubject(GpinSistemaOperacion objGpinSistemaOperacion)
         {
             List<GpinSistemaOperacion> objListaGpinSistemaOperacion = _objGpinSistemaOperacionDALC.ObtenerConfiguracionSistemaxOperacion(objGpinSistemaOperacion);
-            string strIdTipoGeneracion = "";
+            string strSubject = "";
 
             if (objListaGpinSistemaOperacion != null && objListaGpinSistemaOperacion.Any())
             {
-                strIdTipoGeneracion = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VSubject;
+                strSubject = objListaGpinSistemaOperacion.Where(x => x.ISistemaId == objGpinSistemaOperacion.ISistemaId && x.IOperacionId == objGpinSistemaOperacion.IOperacionId && x.IEstadoSistemaOperacion == 1).FirstOrDefault().VSubject;
             }
 
-            return strIdTipoGeneracion;
+            return strSubject;
         }
 
         internal List<Propiedad> ObtenerPropiedadesPlantillas(Propiedad objPropiedad)

@@ -30,7 +30,7 @@ namespace Gartano.GeneracionPin.Negocio.General
         {
             try
             {
-                if (intLevel <= Convert.ToInt32(_intLevelTraceConfig))
+                if (intLevel <= _intLevelTraceConfig)
                 {
                     Traceability objTraceability = new Traceability();
                     objTraceability.IdParentProcessTrace = strGuidTraceParent;
