@@ -59,12 +59,12 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
                     foreach (DataColumn dcColumn in dtRows.Columns)
                     {
                         string strColumnName = dcColumn.ColumnName;
-                        PropertyInfo objValor = typeof(T).GetProperty(strColumnName);
+                        PropertyInfo objPropiedad = typeof(T).GetProperty(strColumnName);
 
-                        if (objValor != null)
+                        if (objPropiedad != null)
                         {
-                            object valorConvertido = ConvertValueToType(drRow[dcColumn], objValor.PropertyType);
-                            objValor.SetValue(Objeto, valorConvertido);
+                            object valorConvertido = ConvertValueToType(drRow[dcColumn], objPropiedad.PropertyType);
+                            objPropiedad.SetValue(Objeto, valorConvertido);
                         }
                     }
 

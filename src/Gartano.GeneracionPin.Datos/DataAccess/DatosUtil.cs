@@ -14,7 +14,7 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
             SqlParameter parametro = new SqlParameter{Direction = ParameterDirection.Input,
                                                       ParameterName = strNombre,
                                                       SqlDbType = dbtTipo,
-                                                      Value = objValor != null ? objValor : null };
+                                                      Value = objValor };
             
             if (intPrecision != null)
             {
@@ -28,7 +28,7 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
             SqlParameter parametro = new SqlParameter{Direction = ParameterDirection.Output,
                                                       ParameterName = strNombre,
                                                       SqlDbType = dbtTipo,
-                                                      Value = objValor != null ? objValor : null };
+                                                      Value = objValor };
             
             if (intPrecision != null)
             {
@@ -42,7 +42,7 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
             SqlParameter parametro = new SqlParameter{Direction = ParameterDirection.InputOutput,
                                                       ParameterName = strNombre,
                                                       SqlDbType = dbtTipo,
-                                                      Value = objValor != null ? objValor : null };
+                                                      Value = objValor };
             
             if (intPrecision != null)
             {
@@ -53,11 +53,9 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
         }
         public static SqlCommand CrearComando(this SqlConnection cnnConexion, string strComandoTexto, CommandType cmtTipo)
         {
-            SqlCommand scmComando = new SqlCommand{CommandText = strComandoTexto,
-                                                   CommandType = cmtTipo,
-                                                   Connection = cnnConexion};
-            
-            return scmComando;
+            return new SqlCommand{CommandText = strComandoTexto,
+                                  CommandType = cmtTipo,
+                                  Connection = cnnConexion};
         }
     }    
     internal class EjecutarDatasetParams

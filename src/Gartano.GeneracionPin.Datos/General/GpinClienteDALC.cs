@@ -29,7 +29,7 @@ namespace Gartano.GeneracionPin.Datos.General
         public long IngresarReporte(GpinClientePin cliente)
         {
             MethodBase metodoActual = (new StackFrame()).GetMethod();
-            long lngclienteId = 0;
+            long lngClientePinId = 0;
             try
             {
                 using (var connection = new SqlConnection(BDConexion.CadenaConexion()))
@@ -92,7 +92,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         connection.Open();
                         command.ExecuteNonQuery();
 
-                        lngclienteId = Convert.ToInt64(command.Parameters["P_ICLIENTEPINID"].Value);
+                        lngClientePinId = Convert.ToInt64(command.Parameters["P_ICLIENTEPINID"].Value);
 
                     }
                 }
@@ -101,7 +101,7 @@ namespace Gartano.GeneracionPin.Datos.General
             {
                 throw new Exception("CapaDatos:: Error presentado en el método: " + metodoActual.Name + "." + ex.Message, ex);
             }
-            return lngclienteId;
+            return lngClientePinId;
         }
 
         /// <summary>
@@ -116,14 +116,14 @@ namespace Gartano.GeneracionPin.Datos.General
             {
                 using (var objConnection = new SqlConnection(BDConexion.CadenaConexion()))
                 {
-                    objCliente.ListadoPropiedades.ForEach(Properties =>
+                    objCliente.ListadoPropiedades.ForEach(objPropiedad =>
                     {
                         using (var objCommand = new SqlCommand("GPIN_CLIENTE_PIN_PROP_Insertar", objConnection))
                         {
                             objCommand.CommandType = CommandType.StoredProcedure;
                             objCommand.Parameters.AddWithValue("P_ICLIENTEPINID", lngIdClientePin);
-                            objCommand.Parameters.AddWithValue("P_IIDPROPIEDADES", Properties.IdPropiedad);
-                            objCommand.Parameters.AddWithValue("P_VCHVALOR", Properties.Valor);
+                            objCommand.Parameters.AddWithValue("P_IIDPROPIEDADES", objPropiedad.IdPropiedad);
+                            objCommand.Parameters.AddWithValue("P_VCHVALOR", objPropiedad.Valor);
 
                             objConnection.Open();
                             objCommand.ExecuteNonQuery();
@@ -424,27 +424,27 @@ namespace Gartano.GeneracionPin.Datos.General
 
                         objConnection.Open();
 
-                        var versificador = objCommand.ExecuteReader();
-                        while (versificador.Read())
+                        var objDataReader = objCommand.ExecuteReader();
+                        while (objDataReader.Read())
                         {
                             lstGpinClientePin.Add(new GpinClientePin
                             {
-                                ClientePinId = !versificador.IsDBNull(0) ? (long?)versificador.GetInt64(0) : default,
-                                ClienteId = versificador.IsDBNull(1) ? default : versificador.GetString(1),
-                                SistemaId = !versificador.IsDBNull(2) ? (long?)versificador.GetInt64(2) : default,
-                                OperacionId = !versificador.IsDBNull(3) ? (long?)versificador.GetInt64(3) : default,
-                                Imei = !versificador.IsDBNull(4) ? (long?)versificador.GetInt64(4) : default,
-                                MedioEnvioId = !versificador.IsDBNull(5) ? (long?)versificador.GetInt64(5) : default,
-                                vchDatoMedioEnvio = versificador.IsDBNull(6) ? default : versificador.GetString(6).Trim(),
-                                Pin = versificador.IsDBNull(7) ? default : versificador.GetString(7).Trim(),
-                                NumeroIntentos = !versificador.IsDBNull(8) ? (int?)versificador.GetInt32(8) : default,
-                                NumeroIntentosExpiracion = !versificador.IsDBNull(9) ? (long?)versificador.GetInt64(9) : default,
-                                TiempoMinutosExpiracion = !versificador.IsDBNull(10) ? (long?)versificador.GetInt64(10) : default,
-                                FechadeCreación = !versificador.IsDBNull(11) ? (DateTime?)versificador.GetDateTime(11) : default,
-                                EstadoPin = !versificador.IsDBNull(12) ? (long?)versificador.GetInt64(12) : default
+                                ClientePinId = !objDataReader.IsDBNull(0) ? (long?)objDataReader.GetInt64(0) : default,
+                                ClienteId = objDataReader.IsDBNull(1) ? default : objDataReader.GetString(1),
+                                SistemaId = !objDataReader.IsDBNull(2) ? (long?)objDataReader.GetInt64(2) : default,
+                                OperacionId = !objDataReader.IsDBNull(3) ? (long?)objDataReader.GetInt64(3) : default,
+                                Imei = !objDataReader.IsDBNull(4) ? (long?)objDataReader.GetInt64(4) : default,
+                                MedioEnvioId = !objDataReader.IsDBNull(5) ? (long?)objDataReader.GetInt64(5) : default,
+                                vchDatoMedioEnvio = objDataReader.IsDBNull(6) ? default : objDataReader.GetString(6).Trim(),
+                                Pin = objDataReader.IsDBNull(7) ? default : objDataReader.GetString(7).Trim(),
+                                NumeroIntentos = !objDataReader.IsDBNull(8) ? (int?)objDataReader.GetInt32(8) : default,
+                                NumeroIntentosExpiracion = !objDataReader.IsDBNull(9) ? (long?)objDataReader.GetInt64(9) : default,
+                                TiempoMinutosExpiracion = !objDataReader.IsDBNull(10) ? (long?)objDataReader.GetInt64(10) : default,
+                                FechadeCreación = !objDataReader.IsDBNull(11) ? (DateTime?)objDataReader.GetDateTime(11) : default,
+                                EstadoPin = !objDataReader.IsDBNull(12) ? (long?)objDataReader.GetInt64(12) : default
                             });
                         }
-                        versificador.Close();
+                        objDataReader.Close();
 
                     }
 

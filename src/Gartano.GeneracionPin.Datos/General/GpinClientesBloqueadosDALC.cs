@@ -106,7 +106,7 @@ namespace Gartano.GeneracionPin.Datos.General
         }
         public DateTime ConsultaUltimoPinCliente(long? lngSistema, long? lngOperacion, string strClienteId)
         {
-            DateTime ClientePin = new DateTime();
+            DateTime dtUltimoPin = new DateTime();
 
             System.Diagnostics.StackFrame sf = new System.Diagnostics.StackFrame();
             MethodBase med = sf.GetMethod();
@@ -130,7 +130,7 @@ namespace Gartano.GeneracionPin.Datos.General
                                 foreach (DataRow dr in ds.Tables[0].Rows)
                                 {
                                     if (dr[1] != DBNull.Value)
-                                        ClientePin = DateTime.Parse(dr[1].ToString());
+                                        dtUltimoPin = DateTime.Parse(dr[1].ToString());
                                 }
                             }
                         }
@@ -144,7 +144,7 @@ namespace Gartano.GeneracionPin.Datos.General
             {
                 throw new Exception("CapaDatos:: Error presentado en el método: " + med.Name + "." + ex.Message, ex);
             }
-            return ClientePin;
+            return dtUltimoPin;
         }
     }
 }

@@ -18,10 +18,9 @@ namespace Gartano.GeneracionPin.Datos.General
         {
         }
 
-        public string GpinQRInsertar(long intClienteId, string strQr)
+        public string GpinQRInsertar(long lngClientePinId, string strQr)
         {
             string strResultado = string.Empty;
-            GpinConfiguracionQR objGpinConfiguracionQr = new GpinConfiguracionQR();
 
             System.Diagnostics.StackFrame sf = new System.Diagnostics.StackFrame();
             MethodBase med = sf.GetMethod();
@@ -34,7 +33,7 @@ namespace Gartano.GeneracionPin.Datos.General
                     {
 
                         cmData.CommandType = CommandType.StoredProcedure;
-                        DatosUtil.AddInParametro(cmData, "viICLIENTEPINID", SqlDbType.BigInt, intClienteId);
+                        DatosUtil.AddInParametro(cmData, "viICLIENTEPINID", SqlDbType.BigInt, lngClientePinId);
                         DatosUtil.AddInParametro(cmData, "viCQR", SqlDbType.NVarChar, strQr);
                         cnnSQLConexion.Open();
                         cmData.ExecuteNonQuery();

@@ -11,7 +11,7 @@ namespace Gartano.GeneracionPin.Datos.General
     {
         public List<ExcepcionResult> ObtenerTodosExcepcionResult(ExcepcionResult objExcepcionResult)
         {
-            List<ExcepcionResult> lstTipoOperacion = new List<ExcepcionResult>();
+            List<ExcepcionResult> lstExcepcionResult = new List<ExcepcionResult>();
             try
             {
                 using (SqlConnection vcn = new SqlConnection(BDConexion.CadenaConexion()))
@@ -49,20 +49,20 @@ namespace Gartano.GeneracionPin.Datos.General
                         {
                             foreach (DataRow dr in dataSetReturn.Tables[0].Rows)
                             {
-                                ExcepcionResult operacion = new ExcepcionResult();
+                                ExcepcionResult objExcepcion = new ExcepcionResult();
                                 if (dr[0] != DBNull.Value)
-                                    operacion.ValidacionMsgId = long.Parse(dr[0].ToString());
+                                    objExcepcion.ValidacionMsgId = long.Parse(dr[0].ToString());
 
                                 if (dr[1] != DBNull.Value)
-                                    operacion.CodigoInterno = dr[1].ToString().Trim();
+                                    objExcepcion.CodigoInterno = dr[1].ToString().Trim();
 
                                 if (dr[2] != DBNull.Value)
-                                    operacion.Codigo = dr[2].ToString().Trim();
+                                    objExcepcion.Codigo = dr[2].ToString().Trim();
 
                                 if (dr[3] != DBNull.Value)
-                                    operacion.Descripcion = dr[3].ToString().Trim();
+                                    objExcepcion.Descripcion = dr[3].ToString().Trim();
 
-                                lstTipoOperacion.Add(operacion);
+                                lstExcepcionResult.Add(objExcepcion);
                             }
                         }
                         dataSetReturn.Dispose();
@@ -75,7 +75,7 @@ namespace Gartano.GeneracionPin.Datos.General
             {
                 throw;
             }
-            return lstTipoOperacion;
+            return lstExcepcionResult;
         }
 
     }

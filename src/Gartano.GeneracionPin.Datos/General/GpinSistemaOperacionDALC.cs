@@ -47,7 +47,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ISISTEMAOPERACIONID", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ISISTEMAOPERACIONID", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.ISistemaId != null)
@@ -56,7 +56,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ISISTEMAID", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ISISTEMAID", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IOperacionId != null)
@@ -65,7 +65,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IOPERACIONID", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IOPERACIONID", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.EsPinNumerico != null)
@@ -74,7 +74,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ESPINNUMERICO", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ESPINNUMERICO", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.INumeroIntentosExpiracion != null)
@@ -83,7 +83,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_INUMEROINTENTOSEXPIRACION", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_INUMEROINTENTOSEXPIRACION", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.ITiempoMinutosExpiracion != null)
@@ -92,7 +92,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ITIEMPOMINUTOSEXPIRACION", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ITIEMPOMINUTOSEXPIRACION", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IEstadoSistemaOperacion != null)
@@ -101,7 +101,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IESTADOSISTEMAOPERACION", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IESTADOSISTEMAOPERACION", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.DtFechaCreacion != null)
@@ -110,7 +110,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_DTFECHACREACION", SqlDbType.Date).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_DTFECHACREACION", SqlDbType.Date).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.ILongitudPin != null)
@@ -119,7 +119,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ILONGITUDPIN", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ILONGITUDPIN", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.ICantidadMaxima != null)
@@ -128,7 +128,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ICANTIDADMAXIMA", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ICANTIDADMAXIMA", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IRangoGeneracion != null)
@@ -137,7 +137,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IRANGOGENERACION", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IRANGOGENERACION", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IRangoGeneracionValor != null)
@@ -146,7 +146,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IRANGOGENERACIONVALOR", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IRANGOGENERACIONVALOR", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IRangoBloqueo != null)
@@ -155,7 +155,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IRANGOBLOQUEO", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IRANGOBLOQUEO", SqlDbType.BigInt).Value = DBNull.Value;
                         }
                         if (objGpinSistemaOperacion.IRangoBloqueoValor != null)
                         {
@@ -163,7 +163,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IRANGOBLOQUEOVALOR", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IRANGOBLOQUEOVALOR", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.INotificacion != null)
@@ -172,7 +172,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_INOTIFICACION", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_INOTIFICACION", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IIdTipoGeneracion != null)
@@ -181,52 +181,52 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IIDTIPOGENERACION", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IIDTIPOGENERACION", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (!string.IsNullOrWhiteSpace(objGpinSistemaOperacion.VCHCommunicationType))
                         {
-                            objSqlCommand.Parameters.Add("@P_VCHCOMMUNICATIONTYPE", SqlDbType.VarChar).Value = (string)objGpinSistemaOperacion.VCHCommunicationType;
+                            objSqlCommand.Parameters.Add("@P_VCHCOMMUNICATIONTYPE", SqlDbType.VarChar).Value = objGpinSistemaOperacion.VCHCommunicationType;
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_VCHCOMMUNICATIONTYPE", SqlDbType.VarChar).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_VCHCOMMUNICATIONTYPE", SqlDbType.VarChar).Value = DBNull.Value;
                         }
 
                         if (objGpinSistemaOperacion.IRstaConsecutivo != null)
                         {
-                            objSqlCommand.Parameters.Add("@P_IRSTACONSECUTIVO", SqlDbType.BigInt).Value = (object)objGpinSistemaOperacion.IRstaConsecutivo;
+                            objSqlCommand.Parameters.Add("@P_IRSTACONSECUTIVO", SqlDbType.BigInt).Value = objGpinSistemaOperacion.IRstaConsecutivo;
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IRSTACONSECUTIVO", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IRSTACONSECUTIVO", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (!string.IsNullOrWhiteSpace(objGpinSistemaOperacion.VPlantillaSms))
                         {
-                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMS", SqlDbType.VarChar).Value = (string)objGpinSistemaOperacion.VPlantillaSms;
+                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMS", SqlDbType.VarChar).Value = objGpinSistemaOperacion.VPlantillaSms;
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMS", SqlDbType.VarChar).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMS", SqlDbType.VarChar).Value = DBNull.Value;
                         }
 
                         if (!string.IsNullOrWhiteSpace(objGpinSistemaOperacion.VPlantillaSmtp))
                         {
-                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMTP", SqlDbType.VarChar).Value = (string)objGpinSistemaOperacion.VPlantillaSmtp;
+                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMTP", SqlDbType.VarChar).Value = objGpinSistemaOperacion.VPlantillaSmtp;
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMTP", SqlDbType.VarChar).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_VPLANTILLASMTP", SqlDbType.VarChar).Value = DBNull.Value;
                         }
 
                         if (!string.IsNullOrWhiteSpace(objGpinSistemaOperacion.VSubject))
                         {
-                            objSqlCommand.Parameters.Add("@P_VSUBJECT", SqlDbType.VarChar).Value = (string)objGpinSistemaOperacion.VSubject;
+                            objSqlCommand.Parameters.Add("@P_VSUBJECT", SqlDbType.VarChar).Value = objGpinSistemaOperacion.VSubject;
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_VSUBJECT", SqlDbType.VarChar).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_VSUBJECT", SqlDbType.VarChar).Value = DBNull.Value;
                         }
                         db.Open();
                         using (var reader = objSqlCommand.ExecuteReader())
@@ -241,7 +241,7 @@ namespace Gartano.GeneracionPin.Datos.General
                                     INumeroIntentosExpiracion = reader.IsDBNull(4) ? (int?)null : (int)reader.GetInt64(4),
                                     ITiempoMinutosExpiracion = reader.IsDBNull(5) ? (int?)null : (int)reader.GetInt64(5),
                                     IEstadoSistemaOperacion = reader.IsDBNull(6) ? (int?)null : (int)reader.GetInt64(6),
-                                    DtFechaCreacion = reader.IsDBNull(7) ? (DateTime?)null : (DateTime)reader.GetDateTime(7),
+                                    DtFechaCreacion = reader.IsDBNull(7) ? (DateTime?)null : reader.GetDateTime(7),
                                     ILongitudPin = reader.IsDBNull(8) ? (int?)null : (int)reader.GetInt64(8),
                                     ICantidadMaxima = reader.IsDBNull(9) ? (int?)null : (int)reader.GetInt64(9),
                                     IRangoGeneracion = reader.IsDBNull(10) ? (int?)null : (int)reader.GetInt64(10),
@@ -290,7 +290,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ISISTEMAOPERACIONID", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ISISTEMAOPERACIONID", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objPropiedad.IdPropiedad != null)
@@ -299,7 +299,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IIDPROPIEDAD", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IIDPROPIEDAD", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (objPropiedad.Requerido != null)
@@ -308,7 +308,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IREQUERIDO", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IREQUERIDO", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (!string.IsNullOrEmpty(objPropiedad.ReglaValidacion))
@@ -317,7 +317,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_VCHREGLAVALIDACION", SqlDbType.VarChar).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_VCHREGLAVALIDACION", SqlDbType.VarChar).Value = DBNull.Value;
                         }
 
                         if (objPropiedad.Notificacion != null)
@@ -326,7 +326,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_INOTIFICACION", SqlDbType.SmallInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_INOTIFICACION", SqlDbType.SmallInt).Value = DBNull.Value;
                         }
 
                         db.Open();

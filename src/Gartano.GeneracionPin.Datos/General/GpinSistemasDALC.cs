@@ -49,16 +49,16 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_ISISTEMAID", SqlDbType.BigInt).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_ISISTEMAID", SqlDbType.BigInt).Value = DBNull.Value;
                         }
 
                         if (!string.IsNullOrWhiteSpace(objGpinSistema.VchNombreSistema))
                         {
-                            objSqlCommand.Parameters.Add("@P_VCHNOMBRESISTEMA", SqlDbType.VarChar).Value = (string)objGpinSistema.VchNombreSistema;
+                            objSqlCommand.Parameters.Add("@P_VCHNOMBRESISTEMA", SqlDbType.VarChar).Value = objGpinSistema.VchNombreSistema;
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_VCHNOMBRESISTEMA", SqlDbType.VarChar).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_VCHNOMBRESISTEMA", SqlDbType.VarChar).Value = DBNull.Value;
                         }
 
                         if (objGpinSistema.IEstadoSistema != null)
@@ -67,7 +67,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_IESTADOSISTEMA", SqlDbType.Int).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_IESTADOSISTEMA", SqlDbType.Int).Value = DBNull.Value;
                         }
 
                         if (objGpinSistema.DtFechaCreacion != null)
@@ -76,7 +76,7 @@ namespace Gartano.GeneracionPin.Datos.General
                         }
                         else
                         {
-                            objSqlCommand.Parameters.Add("@P_DTFECHACREACION", SqlDbType.Date).Value = (object)DBNull.Value;
+                            objSqlCommand.Parameters.Add("@P_DTFECHACREACION", SqlDbType.Date).Value = DBNull.Value;
                         }
 
                         db.Open();
@@ -86,10 +86,10 @@ namespace Gartano.GeneracionPin.Datos.General
                             {
                                 GpinSistema objGpinSistemaVal = new GpinSistema
                                 {
-                                    ISistemaId = reader.IsDBNull(0) ? (long?)null : (long)reader.GetInt64(0),
+                                    ISistemaId = reader.IsDBNull(0) ? (long?)null : reader.GetInt64(0),
                                     VchNombreSistema = reader.IsDBNull(1) ? null : reader.GetString(1),
-                                    IEstadoSistema = reader.IsDBNull(2) ? (long?)null : (long)reader.GetInt64(2),
-                                    DtFechaCreacion = reader.IsDBNull(3) ? (DateTime?)null : (DateTime)reader.GetDateTime(3),
+                                    IEstadoSistema = reader.IsDBNull(2) ? (long?)null : reader.GetInt64(2),
+                                    DtFechaCreacion = reader.IsDBNull(3) ? (DateTime?)null : reader.GetDateTime(3),
                                 };
                                 lstGpinSistema.Add(objGpinSistemaVal);
                             }
