@@ -13,7 +13,7 @@ INSERT INTO GPIN_PROPIEDADES (IIDPROPIEDADES, VCHNOMBRE) VALUES (901, 'referenci
 INSERT INTO GPIN_OPERACION (IOPERACIONID, VCHNOMBREOPERACION, IREQUIERE_IMEI) VALUES
     (901, 'Pin con IMEI', 1), (902, 'Pin notificado', 0), (903, 'Pin QR', 0), (904, 'Pin por tiempo', 0),
     (905, 'Limite con bloqueo', 0), (906, 'Limite sin bloqueo', 0), (907, 'Propiedad requerida', 0),
-    (908, 'Notificado sin perfil', 0), (909, 'Sin configuracion', 0);
+    (908, 'Notificado sin perfil', 0), (909, 'Sin configuracion', 0), (910, 'Sin limite', 0);
 
 -- Intentos > minutos: la expiración es por intentos; si no, por minutos
 INSERT INTO GPIN_SISTEMA_OPERACION (ISISTEMAOPERACIONID, ISISTEMAID, IOPERACIONID, ESPINNUMERICO, INUMEROINTENTOSEXPIRACION,
@@ -26,7 +26,8 @@ INSERT INTO GPIN_SISTEMA_OPERACION (ISISTEMAOPERACIONID, ISISTEMAID, IOPERACIONI
     (9005, 901, 905, 1, 3, 1, 6, 1, 4, 1, 2, 1, 0, 1, NULL, NULL, NULL, NULL),
     (9006, 901, 906, 1, 3, 1, 6, 1, 4, 1, NULL, NULL, 0, 1, NULL, NULL, NULL, NULL),
     (9007, 901, 907, 1, 3, 1, 6, NULL, NULL, NULL, NULL, NULL, 0, 1, NULL, NULL, NULL, NULL),
-    (9008, 901, 908, 1, 3, 1, 6, NULL, NULL, NULL, NULL, NULL, 1, 1, 'PIN', 'PlantillaSms', 'PlantillaSmtp', 'Su PIN');
+    (9008, 901, 908, 1, 3, 1, 6, NULL, NULL, NULL, NULL, NULL, 1, 1, 'PIN', 'PlantillaSms', 'PlantillaSmtp', 'Su PIN'),
+    (9010, 901, 910, 1, 3, 1, 6, 0, 0, 0, 0, 0, 0, 1, NULL, NULL, NULL, NULL);
 
 -- profileId (1) y communicationOrigin (2) al generar (IREQUERIDO 3); referencia al generar y validar (2)
 INSERT INTO GPIN_SISTEMA_OPERACION_PROPIEDAD (ISISTEMAOPERACIONID, IIDPROPIEDAD, IREQUERIDO, INOTIFICACION) VALUES

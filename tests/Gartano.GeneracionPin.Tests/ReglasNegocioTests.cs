@@ -32,6 +32,7 @@ namespace Gartano.GeneracionPin.Tests
         [InlineData("3001234567", true)]
         [InlineData("300123456", false)]
         [InlineData("30012345AB", false)]
+        [InlineData("+300123456", false)]
         public void ValidarFormatoNumeroCelular_DiezDigitos(string strNumero, bool blnEsperado)
         {
             Assert.Equal(blnEsperado, new GpinClienteNeg().ValidarFormatoNumeroCelular(strNumero));
@@ -51,10 +52,12 @@ namespace Gartano.GeneracionPin.Tests
             var configuracion = new GpinConfiguracionQR
             {
                 VColorFondo = "White", VColorLetra = "Black", VAncho = "4",
-                VMargenIzq = "8", VMargenDer = "8", VMargenSup = "8", VMargenInf = "8", VNivelComplejidad = "4"
+                VMargenIzq = "8", VMargenDer = "12", VMargenSup = "8", VMargenInf = "8", VNivelComplejidad = "4"
             };
             var negocio = new GpinClienteQRNeg();
-            Assert.Equal(Spire.Barcode.QRCodeECL.H, negocio.AplicarConfigQr(configuracion).QRCodeECL);
+            var settings = negocio.AplicarConfigQr(configuracion);
+            Assert.Equal(Spire.Barcode.QRCodeECL.H, settings.QRCodeECL);
+            Assert.Equal(new[] { 8f, 12f }, new[] { settings.LeftMargin, settings.RightMargin });
 
             byte[] bytPng = System.Convert.FromBase64String(negocio.GenerarQR(configuracion, "eyJJZFNpc3RlbWEiOjF9"));
 

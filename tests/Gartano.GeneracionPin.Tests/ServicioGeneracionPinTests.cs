@@ -17,7 +17,7 @@ namespace Gartano.GeneracionPin.Tests
     public class ServicioGeneracionPinTests
     {
         const long Sistema = 901, OpImei = 901, OpNotificado = 902, OpQR = 903, OpPorTiempo = 904,
-                   OpLimiteConBloqueo = 905, OpLimiteSinBloqueo = 906, OpPropiedadRequerida = 907, OpNotificadoSinPerfil = 908;
+                   OpLimiteConBloqueo = 905, OpLimiteSinBloqueo = 906, OpPropiedadRequerida = 907, OpNotificadoSinPerfil = 908, OpSinLimite = 910;
         const long Imei = 356938035643809, MedioSms = 1, MedioSmtp = 2;
 
         static readonly IGeneracionPin Servicio = new ChannelFactory<IGeneracionPin>(
@@ -125,6 +125,7 @@ namespace Gartano.GeneracionPin.Tests
             string strEnlace = (string)MensajeEnviado(solicitud.vchDatoMedioEnvio)["variableMap"]["$TOSHORTURL"];
             var consulta = Servicio.ConsultarQR(new GpinClienteConsultarQr { GpinClientePin = strEnlace.Substring(strEnlace.IndexOf("codigo=") + 7) });
 
+            Assert.StartsWith("Consulte su código QR http", strEnlace);
             Assert.True(consulta.EsValido);
             string strCarga = LectorQR.Leer(Convert.FromBase64String(consulta.MensajeResult));
             Assert.True(Servicio.ValidarQR(new GpinClienteValidarQr { GpinClient = strCarga }).EsValido);
@@ -169,6 +170,7 @@ namespace Gartano.GeneracionPin.Tests
         [InlineData("", OpImei, Imei, null, null, "7001")]
         [InlineData("C1", OpImei, 12345L, null, null, "7013")]
         [InlineData("C1", OpNotificado, null, MedioSmtp, "no-es-correo", "7016")]
+        [InlineData("C1", OpNotificado, null, 0L, null, "7030")]
         [InlineData("C1", 909L, null, null, null, "7017")]
         public void GenerarPin_ValidaLosDatosDeEntrada(string strCliente, long lngOperacion, long? lngImei, long? lngMedio, string strDato, string strCodigo)
         {
@@ -214,6 +216,8 @@ namespace Gartano.GeneracionPin.Tests
             var sinBloqueo = Solicitud(OpLimiteSinBloqueo);
             Assert.True(Servicio.GenerarPin(sinBloqueo).EsValido);
             Assert.Equal(new[] { "7047" }, Codigos(Servicio.GenerarPin(sinBloqueo)));
+
+            Assert.True(Servicio.GenerarPin(Solicitud(OpSinLimite)).EsValido);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using Gartano.GeneracionPin.Datos.General;
 using Gartano.GeneracionPin.Entidades.General;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
@@ -335,7 +336,7 @@ namespace Gartano.GeneracionPin.Negocio.General
         {
             bool blnNumeroValido = false;
             long lngValor = 0;
-            if (strNumeroCelular.Trim().Length == 10 && long.TryParse(strNumeroCelular, out lngValor))
+            if (strNumeroCelular.Trim().Length == 10 && long.TryParse(strNumeroCelular, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture, out lngValor))
             {
                 blnNumeroValido = true;
             }

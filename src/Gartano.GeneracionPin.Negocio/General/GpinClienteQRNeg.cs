@@ -38,10 +38,11 @@ namespace Gartano.GeneracionPin.Negocio.General
 
             BarCodeGenerator generator = new BarCodeGenerator(settings);
 
-            Image imagen = generator.GenerateImage();
-
-            ImageConverter converter = new ImageConverter();
-            return Convert.ToBase64String((byte[])converter.ConvertTo(imagen, typeof(byte[])));
+            using (Image imagen = generator.GenerateImage())
+            {
+                ImageConverter converter = new ImageConverter();
+                return Convert.ToBase64String((byte[])converter.ConvertTo(imagen, typeof(byte[])));
+            }
         }
 
         /// <summary>
@@ -82,13 +83,13 @@ namespace Gartano.GeneracionPin.Negocio.General
             intVMargenDer = 1;
             if (objGpinConfiguracionQR.VMargenDer != null && objGpinConfiguracionQR.VMargenDer.Length > 0 && Int16.TryParse(objGpinConfiguracionQR.VMargenDer, out intVMargenDer))
             {
-                objSettings.LeftMargin = intVMargenDer;
+                objSettings.RightMargin = intVMargenDer;
             }
 
             intVMargenIzq = 1;
             if (objGpinConfiguracionQR.VMargenIzq != null && objGpinConfiguracionQR.VMargenIzq.Length > 0 && Int16.TryParse(objGpinConfiguracionQR.VMargenIzq, out intVMargenIzq))
             {
-                objSettings.RightMargin = intVMargenIzq;
+                objSettings.LeftMargin = intVMargenIzq;
             }
 
             intVMargenSup = 1;

@@ -852,10 +852,10 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
 
                 validaPropiedadesDinamicas(objClientePin.ListadoPropiedades, intSistemaOperacionId, 1, blnEnviarNotificacion);
 
-                if (requestSistemaOperacion.IRangoGeneracion != null && (requestSistemaOperacion.IRangoGeneracion != 0 || requestSistemaOperacion.IRangoGeneracion != null)) {
+                if (requestSistemaOperacion.IRangoGeneracion != null && (requestSistemaOperacion.IRangoGeneracion != 0 && requestSistemaOperacion.IRangoGeneracion != null)) {
 
                     if (ValidarCantidadMaxima(requestSistemaOperacion,objClientePin)) {
-                        if (requestSistemaOperacion.IRangoBloqueo != null && (requestSistemaOperacion.IRangoBloqueo != 0 || requestSistemaOperacion.IRangoBloqueo != null))
+                        if (requestSistemaOperacion.IRangoBloqueo != null && (requestSistemaOperacion.IRangoBloqueo != 0 && requestSistemaOperacion.IRangoBloqueo != null))
                         {
                             string validarClienteBloqueado;
                             if (!ValidarClienteBloqueado(requestSistemaOperacion, objClientePin))
@@ -1050,7 +1050,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
             DateTime validarBloqueoVigente = _objClientesBloqueadosNeg.ConsultaUltimoPinCliente(objSistemaOperacion.ISistemaId, objSistemaOperacion.IOperacionId, objClientePin.ClienteId);
             string resultadoBloqueoVigente = "";
             string strFechaUltimoPin = validarBloqueoVigente.ToString("MM/dd/yyyy hh:mm:ss.fff tt");
-            if (objSistemaOperacion.IRangoBloqueo == null && objSistemaOperacion.IRangoBloqueo == 0) {
+            if (objSistemaOperacion.IRangoBloqueo == null || objSistemaOperacion.IRangoBloqueo == 0) {
                 return resultadoBloqueoVigente;
             } else if (objSistemaOperacion.IRangoBloqueo == 1) {
                 validarBloqueoVigente = validarBloqueoVigente.AddMinutes((double)objSistemaOperacion.IRangoBloqueoValor);
@@ -1282,9 +1282,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                     return blnRetorno;
 
                 }
-            }
-            else
-            {
+
                 if (lngResultado <= 0 || lngResultado > long.MaxValue)
                 {
                     _objComponenteValidacionesResponseResult.AgregarMensajeValidacion("7030");
@@ -1765,7 +1763,7 @@ namespace Gartano.GeneracionPin.Negocio.Servicio
                 case "SMS":
                     strJson = string.IsNullOrEmpty(objGpinConfiguracionQR.VMensajeSms)
                           ? strUrl
-                          : strUrl;
+                          : objGpinConfiguracionQR.VMensajeSms + " " + strUrl;
                     break;
                 case "SMTP":
                     strJson = strContentQR;
