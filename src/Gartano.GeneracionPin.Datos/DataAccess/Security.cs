@@ -13,17 +13,21 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
             byte[] bytKey = { 1, 2, 3, 4, 5, 6, 7, 8 };
 
             MemoryStream msMemoria = new MemoryStream();
-            TripleDESCryptoServiceProvider tdsCrypto = new TripleDESCryptoServiceProvider();
-            tdsCrypto.Key = bytIV;
-            tdsCrypto.IV = bytKey;
+            using (TripleDESCryptoServiceProvider tdsCrypto = new TripleDESCryptoServiceProvider())
+            {
+                tdsCrypto.Key = bytIV;
+                tdsCrypto.IV = bytKey;
 
-            byte[] bytCadena = System.Text.Encoding.Unicode.GetBytes(strToEncrypt);
-            CryptoStream osEncriptado = new CryptoStream(msMemoria, tdsCrypto.CreateEncryptor(), CryptoStreamMode.Write);
+                byte[] bytCadena = System.Text.Encoding.Unicode.GetBytes(strToEncrypt);
+                using (ICryptoTransform objTransformacion = tdsCrypto.CreateEncryptor())
+                using (CryptoStream osEncriptado = new CryptoStream(msMemoria, objTransformacion, CryptoStreamMode.Write))
+                {
+                    osEncriptado.Write(bytCadena, 0, bytCadena.Length);
+                    osEncriptado.FlushFinalBlock();
 
-            osEncriptado.Write(bytCadena, 0, bytCadena.Length);
-            osEncriptado.FlushFinalBlock();
-
-            return Convert.ToBase64String(msMemoria.ToArray());
+                    return Convert.ToBase64String(msMemoria.ToArray());
+                }
+            }
         }
 
         public static string UnencryptionString(string strToDecrypt)
@@ -33,17 +37,21 @@ namespace Gartano.GeneracionPin.Datos.DataAccess
 
             MemoryStream msMemoria = new MemoryStream();
 
-            TripleDESCryptoServiceProvider tdsCrypto = new TripleDESCryptoServiceProvider();
-            tdsCrypto.Key = bytIV;
-            tdsCrypto.IV = bytKey;
+            using (TripleDESCryptoServiceProvider tdsCrypto = new TripleDESCryptoServiceProvider())
+            {
+                tdsCrypto.Key = bytIV;
+                tdsCrypto.IV = bytKey;
 
-            byte[] bytCadena = Convert.FromBase64String(strToDecrypt);
-            CryptoStream osEncriptado = new CryptoStream(msMemoria, tdsCrypto.CreateDecryptor(), CryptoStreamMode.Write);
+                byte[] bytCadena = Convert.FromBase64String(strToDecrypt);
+                using (ICryptoTransform objTransformacion = tdsCrypto.CreateDecryptor())
+                using (CryptoStream osEncriptado = new CryptoStream(msMemoria, objTransformacion, CryptoStreamMode.Write))
+                {
+                    osEncriptado.Write(bytCadena, 0, bytCadena.Length);
+                    osEncriptado.FlushFinalBlock();
 
-            osEncriptado.Write(bytCadena, 0, bytCadena.Length);
-            osEncriptado.FlushFinalBlock();
-
-            return Encoding.Unicode.GetString(msMemoria.ToArray());
+                    return Encoding.Unicode.GetString(msMemoria.ToArray());
+                }
+            }
         }
     }
 }
